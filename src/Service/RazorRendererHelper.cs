@@ -1,0 +1,8 @@
+using BOSSDashboard.Interface;
+
+namespace BOSSDashboard.Service
+{
+    public partial class RazorRendererHelper: IRazorRendererHelper
+    {
+    }
+}
