@@ -2,7 +2,6 @@ using BOSSDashboard.Models;
 using BOSSDashboard.Service;
 using BOSSDashboard.ServiceApi;
 using BOSSDashboard.ServiceModel.Model;
-using BOSSDashboard.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Http;

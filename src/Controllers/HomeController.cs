@@ -495,7 +495,7 @@ namespace BOSSDashboard.Controllers
             }
 
 
-            List<deposit> dep = await _Dr.GetSetoran(_rep);
+            List<deposit> dep = await Dep.GetSetoran(_rep);
 
 
             // Sum of deposit amounts for the resolved shift. An empty list gives 0.
@@ -713,7 +713,7 @@ namespace BOSSDashboard.Controllers
             _rep.Site = siteCode;
             // Always a per-shift deposit query, whatever endofday the request body carried.
             _rep.endofday = false;
-            List<deposit> dep = await _Dr.GetSetoran(_rep);
+            List<deposit> dep = await Dep.GetSetoran(_rep);
 
 
             // An empty deposit list gives 0.

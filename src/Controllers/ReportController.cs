@@ -23,7 +23,6 @@ using BOSSDashboard.Data;
 using BOSSDashboard.ServiceModel.Response;
 using BOSSDashboard.Models;
 using BOSSDashboard.Service.Export.Interface;
-using BOSSDashboard.ServiceModel.Model.PPOB;
 using System.Data;
 
 namespace BOSSDashboard.Controllers
@@ -418,7 +417,7 @@ namespace BOSSDashboard.Controllers
                 _rep.Shift = 1;
             }
 
-            ViewData["Transaksi"] = await _Dr.GetTransaksi(_rep);
+            ViewData["Transaksi"] = await Trans.GetTransaksi(_rep);
 
             ViewBag.EmployeeName = EmployeeName;
             ViewBag.shiftworkday = _combo.ShiftToCombo();

@@ -5,7 +5,6 @@ using BOSSDashboard.Models;
 using BOSSDashboard.Service;
 using BOSSDashboard.ServiceApi;
 using BOSSDashboard.ServiceModel.Model;
-using BOSSDashboard.ServiceModel.ViewModel;
 using BOSSDashboard.Service.Export.Interface;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -19,7 +19,6 @@ using System.Text.Json;
 using BOSSDashboard.ServiceApi;
 using BOSSDashboard.ServiceModel;
 using BOSSDashboard.ServiceModel.Model;
-using BOSSDashboard.ServiceModel.Request;
 
 namespace BOSSDashboard.Controllers
 {

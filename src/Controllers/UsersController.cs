@@ -23,7 +23,6 @@ using DinkToPdf.Contracts;
 using Microsoft.AspNetCore.Hosting.Server;
 using System.Net;
 using System.Text.Json;
-using BOSSDashboard.Service.Export;
 using System.Data;
 using System.IO.Ports;
 

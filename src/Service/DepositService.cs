@@ -11,7 +11,7 @@ namespace BOSSDashboard.Service
     using System.Net.Http;
     using System.Net.Http.Headers;
     using Newtonsoft.Json;
-    using BOSSDashboard.ServiceModel.Response.DepositDto;
+    using static BOSSDashboard.ServiceModel.Response.DepositDto;
     #endregion
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using BOSSDashboard.Models;
 using System.Net.Http.Headers;
-using ServiceModel.CustomFilters;
 using System.Net.Http.Json;
 using BOSSDashboard.ServiceModel.Model.FilteringReport;
 using BOSSDashboard.ServiceModel.Response;
@@ -17,8 +16,6 @@ using System.Text.Json;
 using DinkToPdf;
 using System.Data;
 using System.Threading;
-using BOSSDashboard.ServiceModel.Response.MasterModel;
-using ServiceModel.Model.Pagination;
 
 
 namespace BOSSDashboard.Service

@@ -10,7 +10,6 @@ using BOSSDashboard.ServiceModel.Response;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
 using BOSSDashboard.ServiceModel.Model;
-using ServiceModel.CustomFilters;
 
 namespace BOSSDashboard.Service
 {

@@ -1,4 +1,3 @@
-using BOSSDashboard.Common;
 using BOSSDashboard.Models;
 using DinkToPdf;
 using Microsoft.AspNetCore.Hosting;

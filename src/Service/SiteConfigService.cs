@@ -1,4 +1,3 @@
-using BOSSDashboard.Common;
 using BOSSDashboard.Models;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;

@@ -1,4 +1,3 @@
-using BOSSDashboard.Common;
 using BOSSDashboard.Models;
 using BOSSDashboard.ServiceModel.Model;
 using BOSSDashboard.ServiceModel.Model.FilteringReport;

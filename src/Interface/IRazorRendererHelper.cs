@@ -1,0 +1,6 @@
+namespace BOSSDashboard.Interface
+{
+    public interface IRazorRendererHelper
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using BOSSDashboard.Service.Export.Interface;
+
+namespace BOSSDashboard.Service.Export
+{
+    public class UserService : IUserService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace BOSSDashboard.ServiceModel
+{
+    public class AbsentInfo
+    {
+    }
+}
