@@ -151,6 +151,13 @@ namespace BOSSDashboard.Controllers
             return View(model);
         }
 
+        [HttpPost]
+        public async Task<IActionResult> UserAccount(ChangePassword model)
+        {
+            ViewBag.Result = await new AuthHelper(_config, _httpContextAccessor).UbahPassword(model) ? "Sukses Ubah Password" : "Gagal Ubah Password";
+            return View(model);
+        }
+
         [HttpGet]
         [AllowAnonymous]
         public IActionResult LoginWebBoss()

@@ -64,7 +64,7 @@ namespace BOSSDashboard.Data
                 {
                     var json = JsonConvert.SerializeObject(changePassword);
                     // Forwards the session cookie so the backend sees the logged-in user.
-                    client.DefaultRequestHeaders.Add("Cookie", Cookie);
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("Cookie", Cookie);
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     // UrlApi must end with a slash, since the path is appended as is.
                     var uri = new UriBuilder(new Uri(UrlApi + "Employee/Password"));
