@@ -27,6 +27,7 @@ namespace OnereportApi
             var app = builder.Build();
             var store = new Store(data ?? File.ReadAllText(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json")));
             AuthRoutes.Map(app, store);
+            SharedRoutes.Map(app, store);
             HomeRoutes.Map(app, store);
             MasterRoutes.Map(app, store);
             Master2Routes.Map(app, store);

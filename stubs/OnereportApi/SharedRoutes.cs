@@ -1,0 +1,38 @@
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using static OnereportApi.Store;
+
+namespace OnereportApi
+{
+    /// <summary>
+    /// Routes that several screens read: the site's configuration, its calibration status, and the
+    /// transactions and deposits of a report filter.
+    /// </summary>
+    public static class SharedRoutes
+    {
+        public static void Map(WebApplication app, Store store)
+        {
+            app.MapGet("/onereport/SiteConfig/getbysite", (string site) => Reply(Array(store.List("siteconfig", r => Text(r, "site") == site))));
+
+            app.MapGet("/onereport/terra/getterrasite", (string site) =>
+            {
+                var row = store.List("terra", r => Text(r, "site") == site).FirstOrDefault();
+                return row == null ? Results.NotFound() : Reply(row);
+            });
+
+            // The sales of a filter, terra (calibration) deliveries left out, in delivery order.
+            app.MapPost("/onereport/report/gettransactionshistorysk", async (HttpRequest request) =>
+            {
+                var filter = await Body(request);
+                return Reply(Array(store.List("transactions", r => InFilter(r, filter) && Text(r, "transactiontype") != "terra").OrderBy(r => Text(r, "deliverystart"))));
+            });
+
+            app.MapPost("/onereport/deposit/getdeposit", async (HttpRequest request) =>
+            {
+                var filter = await Body(request);
+                return Reply(Array(store.List("deposits", r => InFilter(r, filter) && Num(r, "deleted") == 0)));
+            });
+        }
+    }
+}
