@@ -160,7 +160,7 @@ namespace BOSSDashboard.Service
                 var response = await client.SendAsync(sendRequest);
                 string responses = response.Content.ReadAsStringAsync().Result;
              
-                if (responses != null || response.StatusCode.ToString() != "NotFound" || responses != "")
+                if (responses != null && response.StatusCode.ToString() != "NotFound" && responses != "")
                 {
                     return 1;
                 }
@@ -204,7 +204,7 @@ namespace BOSSDashboard.Service
                 var response = await client.SendAsync(sendRequest);
                 string responses = response.Content.ReadAsStringAsync().Result;
 
-                if (responses != null || response.StatusCode.ToString() != "NotFound" || responses != "")
+                if (responses != null && response.StatusCode.ToString() != "NotFound" && responses != "")
                 {
                     return 1;
                 }
@@ -248,7 +248,7 @@ namespace BOSSDashboard.Service
                 var response = await client.SendAsync(sendRequest);
                 string responses = response.Content.ReadAsStringAsync().Result;
 
-                if (responses != null || response.StatusCode.ToString() != "NotFound" || responses != "")
+                if (responses != null && response.StatusCode.ToString() != "NotFound" && responses != "")
                 {
                     return 1;
                 }

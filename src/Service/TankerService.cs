@@ -122,7 +122,7 @@ namespace BOSSDashboard.Service
 
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                if (result != null || response.StatusCode.ToString() != "NotFound" || result != "")
+                if (result != null && response.StatusCode.ToString() != "NotFound" && result != "")
                 {
                     // Returns 1 for success and 0 otherwise. Transport failures and timeouts are
                     // thrown, never turned into 0.
@@ -155,7 +155,7 @@ namespace BOSSDashboard.Service
 
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                if (result != null || response.StatusCode.ToString() != "NotFound" || result != "")
+                if (result != null && response.StatusCode.ToString() != "NotFound" && result != "")
                 {
                     return 1;
                 }
@@ -189,7 +189,7 @@ namespace BOSSDashboard.Service
 
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                if (result != null || response.StatusCode.ToString() != "NotFound" || result != "")
+                if (result != null && response.StatusCode.ToString() != "NotFound" && result != "")
                 {
                     return 1;
                 }
