@@ -1,11 +1,67 @@
+using System.Linq;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using static OnereportApi.Store;
 
 namespace OnereportApi
 {
+    /// <summary>
+    /// The rows that the PDF reports and receipts read: deposits, short-or-over records, payment
+    /// corrections, bill-payment (PPOB) transactions and single transactions.
+    /// </summary>
     public static class ReportRoutes
     {
         public static void Map(WebApplication app, Store store)
         {
+            // The rows of a table in a report filter, bare or in a {"data": [...]} envelope.
+            void MapFilter(string path, string table, bool envelope, System.Func<JsonObject, bool> where = null)
+            {
+                app.MapPost("/onereport/" + path, async (HttpRequest request) =>
+                {
+                    var filter = await Body(request);
+                    var rows = Array(store.List(table, r => InFilter(r, filter) && (where == null || where(r))));
+                    return Reply(envelope ? new JsonObject { ["data"] = rows } : rows);
+                });
+            }
+
+            MapFilter("deposit/getlastdeposit", "deposits", false, r => Num(r, "deleted") == 0 && Num(r, "islastdeposit") == 1);
+            MapFilter("deposit/GetLessDepositDebt", "lessdepositdebt", false);
+            MapFilter("deposit/getkoreksi", "koreksi", false);
+            MapFilter("TransactionPpob/gettransactions", "transactionsppob", true);
+            MapFilter("TransactionPpob/getcorrectionppob", "correctionppob", true);
+
+            // One deposit of a site by its id or its number.
+            app.MapPost("/onereport/deposit/getsetoranbysite", (string nosetoran, string site) =>
+            {
+                var row = store.List("deposits", r => Text(r, "site") == site && Num(r, "deleted") == 0 && (Text(r, "id") == nosetoran || Text(r, "transactionnumber") == nosetoran)).FirstOrDefault();
+                return row == null ? Results.NotFound() : Reply(row);
+            });
+
+            app.MapGet("/onereport/report/getkoreksibyTransactions", (string transactionnumber, string site) =>
+            {
+                var row = store.List("koreksi", r => Text(r, "site") == site && Text(r, "notransactions") == transactionnumber).LastOrDefault();
+                return row == null ? Results.NotFound() : Reply(row);
+            });
+
+            // A transaction of a site by number, and by delivery date where tanggal is given.
+            app.MapGet("/onereport/report/gettransactionbynumber", (string transactionnumber, string tanggal, string site) =>
+                Reply(Array(store.List("transactions", r => Text(r, "site") == site && Text(r, "transactionnumber") == transactionnumber
+                    && (string.IsNullOrEmpty(tanggal) || Text(r, "deliverystart").StartsWith(tanggal))))));
+
+            // The receipt fields of a PPOB transaction of a site and shift.
+            app.MapGet("/onereport/TransactionPpob/getreceipt", (string number, int shift, string site) =>
+                Reply(Array(store.List("transactionsppob", r => Text(r, "site") == site && Text(r, "number") == number && Num(r, "shiftworkday") == shift)
+                    .Select(r => new JsonObject
+                    {
+                        ["nomor"] = Text(r, "number"),
+                        ["tanggal"] = Text(r, "date"),
+                        ["produk"] = Text(r, "product_sku"),
+                        ["penyedia"] = Text(r, "product_source"),
+                        ["hargajual"] = Num(r, "product_sale_price"),
+                        ["petugas"] = Text(r, "operator_name"),
+                        ["pelanggan"] = Text(r, "customer_id")
+                    }))));
         }
     }
 }

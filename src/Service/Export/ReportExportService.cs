@@ -1,10 +1,12 @@
-using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using BOSSDashboard.Builder;
 using BOSSDashboard.Service.Export.Interface;
 using BOSSDashboard.ServiceModel.Model.FilteringReport;
 using BOSSDashboard.Utility.Export.Interface;
 using Microsoft.Extensions.Configuration;
 using NPOI.SS.UserModel;
+using static BOSSDashboard.ServiceModel.Response.DepositDto;
 
 namespace BOSSDashboard.Service.Export
 {
@@ -22,14 +24,19 @@ namespace BOSSDashboard.Service.Export
             _exportUtility = exportUtility;
         }
 
-        public Task<IWorkbook> ExportKursetToExcel(ReportFilter filter)
+        public async Task<IWorkbook> ExportKursetToExcel(ReportFilter filter)
         {
-            throw new NotImplementedException();
+            return Workbook(await new ReportService(_config).GetKurangSetor(filter.Site, filter.BizDate, filter.BizDate, filter.Shift));
         }
 
-        public Task<IWorkbook> ExportKursetToExcelByPeriode(FilterReportPeriode filter)
+        public async Task<IWorkbook> ExportKursetToExcelByPeriode(FilterReportPeriode filter)
         {
-            throw new NotImplementedException();
+            return Workbook(await new ReportService(_config).GetKurangSetor(filter.Site, filter.StartDate, filter.EndDate, filter.Shift));
+        }
+
+        private IWorkbook Workbook(List<lessdepositdebt> rows)
+        {
+            return _exportUtility.ToWorkbook(new DatatableBuilder().Build(rows, "KurangLebihSetor"));
         }
     }
 }

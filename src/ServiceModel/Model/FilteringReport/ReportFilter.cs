@@ -29,7 +29,7 @@ namespace BOSSDashboard.ServiceModel.Model.FilteringReport
     }
 
     /// <summary>
-    /// A period from StartDate to EndDate (yyyy-MM-dd), both days included.
+    /// A period from StartDate to EndDate (yyyy-MM-dd), both days included; Shift 0 for whole days.
     /// </summary>
     public class FilterReportPeriode
     {
@@ -38,6 +38,7 @@ namespace BOSSDashboard.ServiceModel.Model.FilteringReport
         public string StartDate { get; set; }
         [DataType(DataType.Date), Display(Name = "Tanggal Akhir")]
         public string EndDate { get; set; }
+        public int Shift { get; set; }
     }
 
     public class ReportTotalizatorPeriod : FilterReportPeriode
