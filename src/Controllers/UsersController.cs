@@ -154,11 +154,12 @@ namespace BOSSDashboard.Controllers
             var _Rep = new Users();
             var mod = new UsersUpdate();
             var md = await Usr.GetUsers(email, siteCode, TokenUser);
-            // Only email, site and name are copied into the update model; other fields of the
+            // Only email, site, name and id are copied into the update model; other fields of the
             // fetched user are not edited on this page.
             mod.email = md.email;
             mod.site = md.site;
             mod.name = md.name;
+            mod.id = md.id;
             _Rep.site = siteCode;
             ViewBag.EmployeeName = employeeName;
             ViewData["Menu"] = datamenu;
