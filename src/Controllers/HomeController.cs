@@ -404,7 +404,7 @@ namespace BOSSDashboard.Controllers
             {
                 if(shift == 1)
                 {
-                    e = DateTime.Now.AddDays(-1);
+                    e = Dt.AddDays(-1);
                     d = e.ToString("yyyy-MM-dd");
 
                     _rep.Site = siteCode;
