@@ -57,11 +57,7 @@ namespace OnereportApi
 
             app.MapGet("/onereport/site/getallsite", () => Reply(Array(store.List("sites"))));
 
-            app.MapGet("/onereport/site/getsitedata", (string site) =>
-            {
-                var row = store.List("sites", s => Text(s, "site") == site).FirstOrDefault();
-                return row == null ? Results.NotFound() : Reply(row);
-            });
+            app.MapGet("/onereport/site/getsitedata", (string site) => One(store.List("sites", s => Text(s, "site") == site).FirstOrDefault()));
         }
 
         /// <summary>

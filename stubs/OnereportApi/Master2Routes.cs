@@ -19,11 +19,7 @@ namespace OnereportApi
             {
                 app.MapGet($"/onereport/{path}/get", (string site) => Reply(Array(store.List(table, r => Text(r, "site") == site))));
 
-                app.MapGet($"/onereport/{path}/getbyid", (long id) =>
-                {
-                    var row = store.Get(table, id);
-                    return row == null ? Results.NotFound() : Reply(row);
-                });
+                app.MapGet($"/onereport/{path}/getbyid", (long id) => One(store.Get(table, id)));
 
                 app.MapPost($"/onereport/{path}/insert", async (HttpRequest request) => Reply(store.Insert(table, await Body(request))));
 

@@ -77,8 +77,6 @@ namespace OnereportApi
             });
         }
 
-        private static IResult One(JsonObject row) => row == null ? Results.NotFound() : Reply(row);
-
         private static IResult Gone(Store store, string table, long id, int refused) => store.Delete(table, id) ? Results.Ok() : Results.StatusCode(refused);
 
         private static JsonObject Hide(JsonObject row)

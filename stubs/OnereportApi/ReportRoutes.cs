@@ -33,16 +33,10 @@ namespace OnereportApi
 
             // One deposit of a site by its id or its number.
             app.MapPost("/onereport/deposit/getsetoranbysite", (string nosetoran, string site) =>
-            {
-                var row = store.List("deposits", r => Text(r, "site") == site && Num(r, "deleted") == 0 && (Text(r, "id") == nosetoran || Text(r, "transactionnumber") == nosetoran)).FirstOrDefault();
-                return row == null ? Results.NotFound() : Reply(row);
-            });
+                One(store.List("deposits", r => Text(r, "site") == site && Num(r, "deleted") == 0 && (Text(r, "id") == nosetoran || Text(r, "transactionnumber") == nosetoran)).FirstOrDefault()));
 
             app.MapGet("/onereport/report/getkoreksibyTransactions", (string transactionnumber, string site) =>
-            {
-                var row = store.List("koreksi", r => Text(r, "site") == site && Text(r, "notransactions") == transactionnumber).LastOrDefault();
-                return row == null ? Results.NotFound() : Reply(row);
-            });
+                One(store.List("koreksi", r => Text(r, "site") == site && Text(r, "notransactions") == transactionnumber).LastOrDefault()));
 
             // A transaction of a site by number, and by delivery date where tanggal is given.
             app.MapGet("/onereport/report/gettransactionbynumber", (string transactionnumber, string tanggal, string site) =>

@@ -15,11 +15,7 @@ namespace OnereportApi
         {
             app.MapGet("/onereport/SiteConfig/getbysite", (string site) => Reply(Array(store.List("siteconfig", r => Text(r, "site") == site))));
 
-            app.MapGet("/onereport/terra/getterrasite", (string site) =>
-            {
-                var row = store.List("terra", r => Text(r, "site") == site).FirstOrDefault();
-                return row == null ? Results.NotFound() : Reply(row);
-            });
+            app.MapGet("/onereport/terra/getterrasite", (string site) => One(store.List("terra", r => Text(r, "site") == site).FirstOrDefault()));
 
             // The sales of a filter, terra (calibration) deliveries left out, in delivery order.
             app.MapPost("/onereport/report/gettransactionshistorysk", async (HttpRequest request) =>

@@ -141,6 +141,11 @@ namespace OnereportApi
         /// </summary>
         public static IResult Reply(JsonNode node, int status = 200) => Results.Text(node?.ToJsonString() ?? "", "application/json", null, status);
 
+        /// <summary>
+        /// The row as a reply, or 404 with an empty body where there is none.
+        /// </summary>
+        public static IResult One(JsonObject row) => row == null ? Results.NotFound() : Reply(row);
+
         public static JsonArray Array(IEnumerable<JsonObject> rows) => new JsonArray(rows.Cast<JsonNode>().ToArray());
     }
 }
