@@ -259,8 +259,8 @@ namespace BOSSDashboard.Service
         /// </summary>
         private static string Totalizer(List<Transactions> rows, bool perHour)
         {
-            var lines = rows.OrderBy(r => r.deliverystart).GroupBy(r => (hour: perHour ? r.deliverystart.ToString("dd-MM-yyyy HH:00") : "", r.pumpnumber, r.nozzlenumber)).OrderBy(g => g.Key)
-                .Select(g => new object[] { g.Key.hour, g.Key.pumpnumber, g.Key.nozzlenumber, g.First().productname, g.First().totalizerstart, g.Last().totalizerstop,
+            var lines = rows.OrderBy(r => r.deliverystart).GroupBy(r => (hour: perHour ? r.deliverystart.Date.AddHours(r.deliverystart.Hour) : default, r.pumpnumber, r.nozzlenumber)).OrderBy(g => g.Key)
+                .Select(g => new object[] { g.Key.hour.ToString("dd-MM-yyyy HH:00"), g.Key.pumpnumber, g.Key.nozzlenumber, g.First().productname, g.First().totalizerstart, g.Last().totalizerstop,
                     g.Last().totalizerstop - g.First().totalizerstart, g.Sum(r => r.quantity) }.Skip(perHour ? 0 : 1).ToArray()).ToList();
             var head = new[] { "Jam", "Pompa", "Nozzle", "Produk", "Totalisator Awal", "Totalisator Akhir", "Selisih (L)", "Volume Terjual (L)" }.Skip(perHour ? 0 : 1).ToArray();
             var total = head.Select(h => (object)"").ToArray();

@@ -7,7 +7,7 @@ using static OnereportApi.Store;
 namespace OnereportApi
 {
     /// <summary>
-    /// The rows that the PDF reports and receipts read: deposits, short-or-over records, payment
+    /// The rows that the PDF reports and receipts read: deposits, short-or-over figures, payment
     /// corrections, bill-payment (PPOB) transactions and single transactions.
     /// </summary>
     public static class ReportRoutes
@@ -26,10 +26,34 @@ namespace OnereportApi
             }
 
             MapFilter("deposit/getlastdeposit", "deposits", false, r => Num(r, "deleted") == 0 && Num(r, "islastdeposit") == 1);
-            MapFilter("deposit/GetLessDepositDebt", "lessdepositdebt", false);
             MapFilter("deposit/getkoreksi", "koreksi", false);
             MapFilter("TransactionPpob/gettransactions", "transactionsppob", true);
             MapFilter("TransactionPpob/getcorrectionppob", "correctionppob", true);
+
+            // Per business date, shift and operator that sold or deposited in the filter: the cash
+            // to deposit (terra left out, each sale paid as its latest correction says) and the
+            // deposits made that are not deleted.
+            app.MapPost("/onereport/deposit/GetLessDepositDebt", async (HttpRequest request) =>
+            {
+                var filter = await Body(request);
+                var site = Text(filter, "site");
+                var koreksi = store.List("koreksi", r => Text(r, "site") == site);
+                var sales = store.List("transactions", r => InFilter(r, filter) && Text(r, "transactiontype") != "terra");
+                var deposits = store.List("deposits", r => InFilter(r, filter) && Num(r, "deleted") == 0);
+                var names = store.List("transactions", r => Text(r, "site") == site);
+                string Paid(JsonObject r) => koreksi.LastOrDefault(k => Text(k, "notransactions") == Text(r, "transactionnumber")) is JsonObject k ? Text(k, "targetpayment") : Text(r, "paymenttype");
+                (string day, double shift, string op) Key(JsonObject r) => (Text(r, "bizdate").Substring(0, 10), Num(r, "shiftworkday"), Text(r, "operatornumber"));
+                return Reply(Array(sales.Concat(deposits).Select(Key).Distinct().OrderBy(k => k).Select(k => new JsonObject
+                {
+                    ["site"] = site,
+                    ["bizdate"] = k.day,
+                    ["shiftworkday"] = k.shift,
+                    ["operatornumber"] = k.op,
+                    ["operatorname"] = names.Where(r => Text(r, "operatornumber") == k.op).Select(r => Text(r, "operatorname")).FirstOrDefault(),
+                    ["amount"] = sales.Where(r => Key(r) == k && Paid(r) == "cash").Sum(r => Num(r, "amount")),
+                    ["deposit"] = deposits.Where(r => Key(r) == k).Sum(r => Num(r, "amount"))
+                })));
+            });
 
             // One deposit of a site by its id or its number.
             app.MapPost("/onereport/deposit/getsetoranbysite", (string nosetoran, string site) =>

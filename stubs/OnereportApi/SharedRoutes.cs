@@ -15,7 +15,7 @@ namespace OnereportApi
         {
             app.MapGet("/onereport/SiteConfig/getbysite", (string site) => Reply(Array(store.List("siteconfig", r => Text(r, "site") == site))));
 
-            app.MapGet("/onereport/terra/getterrasite", (string site) => One(store.List("terra", r => Text(r, "site") == site).FirstOrDefault()));
+            app.MapGet("/onereport/terra/getterrasite", (string site) => One(store.List("terra", r => Text(r, "site") == site).MaxBy(r => Num(r, "id"))));
 
             // The sales of a filter, terra (calibration) deliveries left out, in delivery order.
             app.MapPost("/onereport/report/gettransactionshistorysk", async (HttpRequest request) =>

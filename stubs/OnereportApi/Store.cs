@@ -12,7 +12,8 @@ namespace OnereportApi
     /// <summary>
     /// Named tables of JSON rows, with one generic set of list, get, insert, update and delete.
     /// Field names match without regard to case. In the data file, "{today}", "{today-1}" and the
-    /// like stand for dates (yyyy-MM-dd) counted from the day the store is loaded.
+    /// like stand for dates (yyyy-MM-dd) counted from the day the store is loaded, and {utc} for
+    /// this machine's offset from UTC in hours.
     /// </summary>
     public class Store
     {
@@ -24,6 +25,7 @@ namespace OnereportApi
         public Store(string json)
         {
             json = Regex.Replace(json, @"\{today([+-]\d+)?\}", m => DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0).ToString("yyyy-MM-dd"));
+            json = json.Replace("{utc}", ((int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours).ToString(System.Globalization.CultureInfo.InvariantCulture));
             _tables = JsonNode.Parse(json, Options).AsObject();
         }
 

@@ -111,12 +111,12 @@ namespace BOSSDashboard.Tests
             Assert.Contains("Tera nozzle 1.1", added);
 
             var form = "/Terra/UpdateStatus?site=" + TestHost.SiteCode;
-            Assert.Contains("value=\"Tera lama\"", await host.Get(form));
-            var changed = await Text(host.Post(form, new Dictionary<string, string> { ["id"] = "1", ["status"] = "1", ["notes"] = "Sedang ditera" }, form));
+            Assert.Contains("value=\"Tera nozzle 1.1\"", await host.Get(form));
+            var changed = await Text(host.Post(form, new Dictionary<string, string> { ["id"] = "2", ["status"] = "1", ["notes"] = "Sedang ditera" }, form));
             Assert.Contains("Sukses Ubah Data", changed);
             Assert.Contains("<td>Sedang Tera</td>", changed);
             Assert.Contains("<td>" + TestHost.Email + "</td>", changed);
-            Assert.DoesNotContain("Tera lama", changed);
+            Assert.DoesNotContain("Tera nozzle 1.1", changed);
         }
 
         [Fact]

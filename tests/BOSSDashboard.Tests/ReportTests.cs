@@ -44,15 +44,6 @@ namespace BOSSDashboard.Tests
             };
         }
 
-        private static JsonObject Debt(int id, int day, int shift, string op, int amount, int deposit)
-        {
-            return new JsonObject
-            {
-                ["id"] = id, ["site"] = TestHost.SiteCode, ["bizdate"] = Date(day), ["shiftworkday"] = shift, ["operatornumber"] = op,
-                ["operatorname"] = op == "OP01" ? "Andi" : "Dewi", ["amount"] = amount, ["deposit"] = deposit
-            };
-        }
-
         private static JsonObject Ppob(int id, string op, string sku, string payment, int amount)
         {
             return new JsonObject
@@ -72,14 +63,15 @@ namespace BOSSDashboard.Tests
                 Sale(3, 0, "09:30:00", 1, "OP02", 1, 20, 200000, "qris", 1010, 1030),
                 Sale(4, 0, "09:45:00", 1, "OP02", 1, 2.5, 25000, "cash", 1030, 1033),
                 Sale(5, 0, "15:00:00", 2, "OP01", 1, 30, 300000, "cash", 1033, 1063),
-                Sale(6, -1, "07:30:00", 1, "OP02", 2, 8, 100000, "cash", 1990, 1998));
+                Sale(6, -1, "07:30:00", 1, "OP02", 2, 8, 100000, "cash", 1990, 1998),
+                Sale(7, 0, "10:00:00", 1, "OP02", 2, 4, 50000, "cash", 2004, 2008));
+            data["transactions"][6]["transactiontype"] = "terra";
             data["deposits"] = new JsonArray(Deposit(1, "OP01", 150000, 1), Deposit(2, "OP02", 50000, 0), Deposit(3, "OP02", 30000, lastDepositOfDewi));
             data["koreksi"] = new JsonArray(new JsonObject
             {
                 ["id"] = 1, ["notransactions"] = "TRX2", ["tanggal"] = Date(0), ["bizdate"] = Date(0), ["shiftworkday"] = 1, ["site"] = TestHost.SiteCode, ["operatornumber"] = "OP01",
                 ["amount"] = 50000, ["sourcepayment"] = "debit", ["targetpayment"] = "cash", ["createdby"] = "Admin Uji"
             });
-            data["lessdepositdebt"] = new JsonArray(Debt(1, 0, 1, "OP01", 150000, 150000), Debt(2, 0, 1, "OP02", 25000, 80000), Debt(3, 0, 2, "OP01", 300000, 0), Debt(4, -1, 1, "OP02", 100000, 100000));
             data["transactionsppob"] = new JsonArray(Ppob(1, "OP01", "PLN20", "cash", 20500), Ppob(2, "OP02", "PULSA50", "qris", 51500));
             data["correctionppob"] = new JsonArray(new JsonObject
             {
@@ -228,6 +220,7 @@ namespace BOSSDashboard.Tests
         public async Task ShortOrOverDepositOfAShift()
         {
             var text = await Report("KurangLebihSetor", Shift(1));
+            Assert.Contains("OP01 Andi 150.000 150.000 0", text);
             Assert.Contains("OP02 Dewi 25.000 80.000 55.000", text);
             Assert.Contains("Total 175.000 230.000 55.000", text);
         }
@@ -237,8 +230,8 @@ namespace BOSSDashboard.Tests
         {
             var text = await Report("KurangLebihSetorPeriode", Period(-1, 0));
             Assert.Contains("OP01 Andi 450.000 150.000 -300.000", text);
-            Assert.Contains("OP02 Dewi 125.000 180.000 55.000", text);
-            Assert.Contains("Total 575.000 330.000 -245.000", text);
+            Assert.Contains("OP02 Dewi 125.000 80.000 -45.000", text);
+            Assert.Contains("Total 575.000 230.000 -345.000", text);
         }
 
         private static async Task<ISheet> Workbook(string screen, string form, Dictionary<string, string> fields)
@@ -264,7 +257,7 @@ namespace BOSSDashboard.Tests
         public async Task ShortOrOverWorkbooksHoldTheRowsWithTheirDifference()
         {
             Assert.Equal(new[] { "OP01 1 0", "OP02 1 55000" }, Differences(await Workbook("KurangLebihSetorExcel", "KurangLebihSetor", Shift(1))));
-            Assert.Equal(new[] { "OP02 1 0", "OP01 1 0", "OP02 1 55000", "OP01 2 -300000" }, Differences(await Workbook("KurangLebihSetorPeriodeExport", "KurangLebihSetorPeriode", Period(-1, 0))));
+            Assert.Equal(new[] { "OP02 1 -100000", "OP01 1 0", "OP02 1 55000", "OP01 2 -300000" }, Differences(await Workbook("KurangLebihSetorPeriodeExport", "KurangLebihSetorPeriode", Period(-1, 0))));
         }
 
         [Fact]
