@@ -67,8 +67,8 @@ namespace OnereportApi
             {
                 var filter = await Body(request);
                 var limit = store.List("siteconfig", r => Text(r, "site") == Text(filter, "site") && Text(r, "paramname") == "LIMITSETOR").Select(r => Num(r, "val")).FirstOrDefault();
-                var deposits = store.List("deposits", r => InFilter(r, filter) && Num(r, "deleted") == 0);
-                var sales = store.List("transactions", r => InFilter(r, filter) && Text(r, "transactiontype") != "terra");
+                var deposits = store.Deposits(filter);
+                var sales = store.Sales(filter);
                 return Reply(Array(sales.GroupBy(r => Text(r, "operatornumber")).OrderBy(g => g.Key).Select(g =>
                 {
                     var amount = g.Sum(r => Num(r, "amount"));

@@ -38,8 +38,8 @@ namespace OnereportApi
                 var filter = await Body(request);
                 var site = Text(filter, "site");
                 var koreksi = store.List("koreksi", r => Text(r, "site") == site);
-                var sales = store.List("transactions", r => InFilter(r, filter) && Text(r, "transactiontype") != "terra");
-                var deposits = store.List("deposits", r => InFilter(r, filter) && Num(r, "deleted") == 0);
+                var sales = store.Sales(filter);
+                var deposits = store.Deposits(filter);
                 var names = store.List("transactions", r => Text(r, "site") == site);
                 string Paid(JsonObject r) => koreksi.LastOrDefault(k => Text(k, "notransactions") == Text(r, "transactionnumber")) is JsonObject k ? Text(k, "targetpayment") : Text(r, "paymenttype");
                 (string day, double shift, string op) Key(JsonObject r) => (Text(r, "bizdate").Substring(0, 10), Num(r, "shiftworkday"), Text(r, "operatornumber"));

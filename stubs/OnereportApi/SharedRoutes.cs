@@ -21,13 +21,13 @@ namespace OnereportApi
             app.MapPost("/onereport/report/gettransactionshistorysk", async (HttpRequest request) =>
             {
                 var filter = await Body(request);
-                return Reply(Array(store.List("transactions", r => InFilter(r, filter) && Text(r, "transactiontype") != "terra").OrderBy(r => Text(r, "deliverystart"))));
+                return Reply(Array(store.Sales(filter).OrderBy(r => Text(r, "deliverystart"))));
             });
 
             app.MapPost("/onereport/deposit/getdeposit", async (HttpRequest request) =>
             {
                 var filter = await Body(request);
-                return Reply(Array(store.List("deposits", r => InFilter(r, filter) && Num(r, "deleted") == 0)));
+                return Reply(Array(store.Deposits(filter)));
             });
         }
     }

@@ -128,6 +128,16 @@ namespace OnereportApi
                 && (Num(filter, "shift") == 0 || filter["endofday"]?.GetValue<bool>() == true || Num(row, "shiftworkday") == Num(filter, "shift"));
         }
 
+        /// <summary>
+        /// The sales of a report filter: its transactions, terra (calibration) deliveries left out.
+        /// </summary>
+        public List<JsonObject> Sales(JsonObject filter) => List("transactions", r => InFilter(r, filter) && Text(r, "transactiontype") != "terra");
+
+        /// <summary>
+        /// The deposits of a report filter that are not deleted.
+        /// </summary>
+        public List<JsonObject> Deposits(JsonObject filter) => List("deposits", r => InFilter(r, filter) && Num(r, "deleted") == 0);
+
         public static string Text(JsonObject row, string field) => row[field]?.ToString();
 
         public static double Num(JsonObject row, string field) => double.TryParse(row[field]?.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var n) ? n : 0;
