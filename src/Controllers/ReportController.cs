@@ -406,6 +406,7 @@ namespace BOSSDashboard.Controllers
             if (H1 == 0)
             {
                 H1 = 3;
+                _rep.BizDate = BizDateNow.AddDays(-1).ToString("yyyy-MM-dd");
             }
             // Set resulnya buat first load
             if (GetShiftMonitoring != null)

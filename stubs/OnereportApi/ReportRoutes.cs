@@ -32,7 +32,7 @@ namespace OnereportApi
 
             // Per business date, shift and operator that sold or deposited in the filter: the cash
             // to deposit (terra left out, each sale paid as its latest correction says) and the
-            // deposits made that are not deleted.
+            // deposits made that are not deleted, numbered 1, 2, ... in the order returned.
             app.MapPost("/onereport/deposit/GetLessDepositDebt", async (HttpRequest request) =>
             {
                 var filter = await Body(request);
@@ -43,8 +43,9 @@ namespace OnereportApi
                 var names = store.List("transactions", r => Text(r, "site") == site);
                 string Paid(JsonObject r) => koreksi.LastOrDefault(k => Text(k, "notransactions") == Text(r, "transactionnumber")) is JsonObject k ? Text(k, "targetpayment") : Text(r, "paymenttype");
                 (string day, double shift, string op) Key(JsonObject r) => (Text(r, "bizdate").Substring(0, 10), Num(r, "shiftworkday"), Text(r, "operatornumber"));
-                return Reply(Array(sales.Concat(deposits).Select(Key).Distinct().OrderBy(k => k).Select(k => new JsonObject
+                return Reply(Array(sales.Concat(deposits).Select(Key).Distinct().OrderBy(k => k).Select((k, i) => new JsonObject
                 {
+                    ["id"] = i + 1,
                     ["site"] = site,
                     ["bizdate"] = k.day,
                     ["shiftworkday"] = k.shift,

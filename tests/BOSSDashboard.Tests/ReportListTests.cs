@@ -71,6 +71,22 @@ namespace BOSSDashboard.Tests
         }
 
         [Fact]
+        public async Task CurrentShiftTransactionsOutsideEveryWindowAreYesterdaysShiftThree()
+        {
+            var today = DateTime.Today;
+            var data = TestHost.Data();
+            data["shifts"] = new JsonArray();
+            data["transactions"] = new JsonArray(Sale(1, today.AddHours(-1), 3), Sale(2, today.AddHours(1), 3));
+            using var host = new TestHost(data);
+            await host.SignIn();
+
+            var page = await host.Get("/Report/TransaksiReport");
+            Assert.Contains("Transaksi Shift 3, " + today.AddDays(-1).ToString("yyyy-MM-dd"), page);
+            Assert.Contains("TRX1", page);
+            Assert.DoesNotContain("TRX2", page);
+        }
+
+        [Fact]
         public async Task PlateDetectionsAreCountedForTodayAndForAPeriod()
         {
             var today = DateTime.Today;
