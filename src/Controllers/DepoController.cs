@@ -58,9 +58,8 @@ namespace BOSSDashboard.Controllers
 			var dataMenu = _session.GetString("AksesMenu");
             if (dataMenu == null)
             {
-                // The result of RedirectToAction is discarded inside a constructor, so no redirect
-                // reaches the client; the constructor just returns with datamenu left null and
-                // every view then gets a null menu.
+                // A constructor cannot redirect: datamenu stays null and OnActionExecuting sends
+                // the request to login.
                 this.RedirectToAction("~/Auth/LoginWebBoss");
                 return;
             }
@@ -69,6 +68,17 @@ namespace BOSSDashboard.Controllers
             // controller.
             List<BOSSDashboard.ServiceModel.Model.Menu> dtmenu = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(dataMenu);
             datamenu = dtmenu;
+        }
+        /// <summary>
+        /// A session without the menu is sent to login before any action runs; the constructor
+        /// cannot return a redirect itself.
+        /// </summary>
+        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
+        {
+            if (datamenu == null)
+            {
+                context.Result = Redirect("~/Auth/LoginWebBoss");
+            }
         }
         private string UrlOneReport;
         private string siteCode;

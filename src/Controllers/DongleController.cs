@@ -58,6 +58,17 @@ namespace BOSSDashboard.Controllers
 
 
         }
+        /// <summary>
+        /// A session without the menu is sent to login before any action runs; the constructor
+        /// cannot return a redirect itself.
+        /// </summary>
+        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
+        {
+            if (datamenu == null)
+            {
+                context.Result = Redirect("~/Auth/LoginWebBoss");
+            }
+        }
         public async Task<IActionResult> IndexAsync()
         {
             ViewData["MenuDto"] = datamenu;

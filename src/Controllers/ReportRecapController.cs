@@ -85,8 +85,8 @@ namespace BOSSDashboard.Controllers
             Trans = new TransactionService(config);
             string menu = _session.GetString("AksesMenu");
 
-            // When the session holds no "AksesMenu", datamenu stays null and the views receive a
-            // null Menu.
+            // When the session holds no "AksesMenu", datamenu stays null and OnActionExecuting
+            // sends the request to login.
             if (menu == null)
             {
                 this.RedirectToAction("~/Auth/LoginWebBoss");
@@ -97,6 +97,17 @@ namespace BOSSDashboard.Controllers
                 // any action runs.
                 datamenu = JsonSerializer.Deserialize<List<Menu>>(menu);
 
+            }
+        }
+        /// <summary>
+        /// A session without the menu is sent to login before any action runs; the constructor
+        /// cannot return a redirect itself.
+        /// </summary>
+        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
+        {
+            if (datamenu == null)
+            {
+                context.Result = Redirect("~/Auth/LoginWebBoss");
             }
         }
 

@@ -64,17 +64,26 @@ namespace BOSSDashboard.Controllers
             _combo= new ComboHelper(config,httpContextAccessor);
 
             // A missing "AksesMenu" entry means no menu was stored for this session; the
-            // constructor then returns before datamenu is assigned, so every view gets a null
-            // "Menu".
+            // constructor then returns before datamenu is assigned, and the request goes to login.
             string dataJsonmenu = _session.GetString("AksesMenu");
             if (dataJsonmenu == null)
             {
-               // The RedirectToAction result is discarded here, so no redirect takes place; a
-               // constructor cannot return an action result.
+               // A constructor cannot return an action result; OnActionExecuting redirects.
                RedirectToAction("~/Auth/LoginWebBoss");
                return;
             }
             datamenu = JsonSerializer.Deserialize<List<Menu>>(dataJsonmenu);
+        }
+        /// <summary>
+        /// A session without the menu is sent to login before any action runs; the constructor
+        /// cannot return a redirect itself.
+        /// </summary>
+        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
+        {
+            if (datamenu == null)
+            {
+                context.Result = Redirect("~/Auth/LoginWebBoss");
+            }
         }
 
         [HttpGet]

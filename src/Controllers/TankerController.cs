@@ -62,15 +62,25 @@ namespace BOSSDashboard.Controllers
             var DataSessionMenu = _session.GetString("AksesMenu");
             if (DataSessionMenu == null)
             {
-                // The RedirectToAction result is discarded, so a constructor cannot redirect; with
-                // no "AksesMenu" in session the controller is still built and datamenu stays null,
-                // so views receive a null menu.
+                // A constructor cannot redirect: with no "AksesMenu" in session datamenu stays
+                // null and OnActionExecuting sends the request to login.
                 this.RedirectToAction("~/Auth/LoginWebBoss");
             }
             else
             {
                 List<Menu> Datamenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(DataSessionMenu);
                 datamenu = Datamenu;
+            }
+        }
+        /// <summary>
+        /// A session without the menu is sent to login before any action runs; the constructor
+        /// cannot return a redirect itself.
+        /// </summary>
+        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
+        {
+            if (datamenu == null)
+            {
+                context.Result = Redirect("~/Auth/LoginWebBoss");
             }
         }
 

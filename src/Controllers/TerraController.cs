@@ -78,7 +78,7 @@ namespace BOSSDashboard.Controllers
             _Dr = new DataRequest(_config);
 
             // The menu list is kept in session as JSON under "AksesMenu"; when the key is absent,
-            // datamenu stays null.
+            // datamenu stays null and OnActionExecuting sends the request to login.
             string stringMenu = _session.GetString("AksesMenu");
             if(stringMenu == null)
             {
@@ -87,6 +87,17 @@ namespace BOSSDashboard.Controllers
             }
             var dataMenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(stringMenu);
             datamenu = dataMenu;
+        }
+        /// <summary>
+        /// A session without the menu is sent to login before any action runs; the constructor
+        /// cannot return a redirect itself.
+        /// </summary>
+        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
+        {
+            if (datamenu == null)
+            {
+                context.Result = Redirect("~/Auth/LoginWebBoss");
+            }
         }
         #endregion Constructor
 
@@ -150,9 +161,8 @@ namespace BOSSDashboard.Controllers
                     // throws, and the catch below rethrows it, so no toast is shown.
                     HttpResponseMessage response = await client.SendAsync(request);
                     string responseString = response.Content.ReadAsStringAsync().Result;
-                    // Only a 500 response leads to the error toast; every other status, including
-                    // 4xx, is shown as success.
-                    if (response.StatusCode.ToString() != "InternalServerError")
+                    // Any error status, 4xx or 5xx, leads to the error toast.
+                    if (response.IsSuccessStatusCode)
                     {
                         _toastNotification.AddSuccessToastMessage("Sukses Simpan Data", new NotyOptions { Timeout = 1 });
                         return RedirectToAction("DataTerra");
@@ -208,8 +218,8 @@ namespace BOSSDashboard.Controllers
                     };
                     HttpResponseMessage response = await client.SendAsync(request);
                     string responseString = response.Content.ReadAsStringAsync().Result;
-                    // As in AddTerra, only a 500 response counts as failure.
-                    if (response.StatusCode.ToString() != "InternalServerError")
+                    // As in AddTerra, any error status counts as failure.
+                    if (response.IsSuccessStatusCode)
                     {
                         _toastNotification.AddSuccessToastMessage("Sukses Ubah Data", new NotyOptions { Timeout = 1 });
                         return RedirectToAction("DataTerra");

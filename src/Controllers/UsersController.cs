@@ -93,8 +93,8 @@ namespace BOSSDashboard.Controllers
             var _menu = _session.GetString("AksesMenu");
             if (_menu == null)
             {
-                // The returned result is discarded, so this does not redirect; it only skips menu
-                // parsing, leaving datamenu null for every action.
+                // A constructor cannot redirect; this skips menu parsing, leaving datamenu null,
+                // and OnActionExecuting sends the request to login.
                 this.RedirectToAction("~/Auth/LoginWebBoss");
                 return;
             }
@@ -103,6 +103,17 @@ namespace BOSSDashboard.Controllers
             List<BOSSDashboard.ServiceModel.Model.Menu> datajson = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(_menu);
             datamenu = datajson;
 
+        }
+        /// <summary>
+        /// A session without the menu is sent to login before any action runs; the constructor
+        /// cannot return a redirect itself.
+        /// </summary>
+        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
+        {
+            if (datamenu == null)
+            {
+                context.Result = Redirect("~/Auth/LoginWebBoss");
+            }
         }
         [HttpGet]
         public async Task<IActionResult> IndexAsync()

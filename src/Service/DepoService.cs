@@ -32,9 +32,8 @@ namespace BOSSDashboard.Service
         }
     
     /// <summary>
-    /// Lists the depots of a site. The body is expected to be a bare JSON array. A 500 returns an
-    /// empty list; other error statuses are deserialized too, and that throws if the body is not an
-    /// array.
+    /// Lists the depots of a site. The body is expected to be a bare JSON array. An error status
+    /// returns an empty list.
     /// </summary>
     public async Task<List<DepoModel>> get(string site, string token)
         {
@@ -54,8 +53,7 @@ namespace BOSSDashboard.Service
 
                 client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                // Site is appended without escaping, so it must not contain & or #.
-                var inputUrl = new Uri(UrlApi + "Depo/get?site=" + site);
+                var inputUrl = new Uri(UrlApi + "Depo/get?site=" + Uri.EscapeDataString(site ?? ""));
                 var getUri = new UriBuilder(inputUrl);
                 var sendRequest = new HttpRequestMessage(HttpMethod.Get, getUri.Uri);
                 // An empty JSON body is attached to the GET, so a Content-Type header is sent with
@@ -66,7 +64,7 @@ namespace BOSSDashboard.Service
 
                 if (responses != null)
                 {
-                    if (response.StatusCode.ToString() != "InternalServerError")
+                    if (response.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<List<DepoModel>>(responses);
                         return res;
@@ -84,8 +82,8 @@ namespace BOSSDashboard.Service
             }
         }
         /// <summary>
-        /// Fetches one depot. A 500 returns a new default DepoModel rather than null, while an
-        /// empty success body deserializes to null, so callers should handle both.
+        /// Fetches one depot. An error status returns a new default DepoModel rather than null,
+        /// while an empty success body deserializes to null, so callers should handle both.
         /// </summary>
         public async Task<DepoModel> getbyid(int id, string token)
         {
@@ -115,7 +113,7 @@ namespace BOSSDashboard.Service
 
                 if (responses != null)
                 {
-                    if (response.StatusCode.ToString() != "InternalServerError")
+                    if (response.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<DepoModel>(responses);
                         return res;
@@ -160,7 +158,7 @@ namespace BOSSDashboard.Service
                 var response = await client.SendAsync(sendRequest);
                 string responses = response.Content.ReadAsStringAsync().Result;
              
-                if (responses != null && response.StatusCode.ToString() != "NotFound" && responses != "")
+                if (responses != null && response.IsSuccessStatusCode && responses != "")
                 {
                     return 1;
                 }
@@ -204,7 +202,7 @@ namespace BOSSDashboard.Service
                 var response = await client.SendAsync(sendRequest);
                 string responses = response.Content.ReadAsStringAsync().Result;
 
-                if (responses != null && response.StatusCode.ToString() != "NotFound" && responses != "")
+                if (responses != null && response.IsSuccessStatusCode && responses != "")
                 {
                     return 1;
                 }
@@ -248,7 +246,7 @@ namespace BOSSDashboard.Service
                 var response = await client.SendAsync(sendRequest);
                 string responses = response.Content.ReadAsStringAsync().Result;
 
-                if (responses != null && response.StatusCode.ToString() != "NotFound" && responses != "")
+                if (responses != null && response.IsSuccessStatusCode && responses != "")
                 {
                     return 1;
                 }

@@ -57,9 +57,7 @@ namespace BOSSDashboard.Service
 
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    // site is appended as is, without URL encoding, so it must hold only
-                    // characters valid in a query value.
-                    var _uri = new UriBuilder(new Uri(UrlApi + "dongle/GetBySite?site=" + site));
+                    var _uri = new UriBuilder(new Uri(UrlApi + "dongle/GetBySite?site=" + Uri.EscapeDataString(site ?? "")));
                     var content = new HttpRequestMessage(HttpMethod.Get, _uri.Uri);
 
                     var result = await client.SendAsync(content);

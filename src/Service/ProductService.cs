@@ -35,8 +35,8 @@ namespace BOSSDashboard.Service
         }
 
         /// <summary>
-        /// Lists products for a site. Only a 500 response returns the empty list. Any other status,
-        /// error codes included, has its body deserialized, and a body of JSON null yields null.
+        /// Lists products for a site. An error status returns the empty list. A success has its
+        /// body deserialized, and a body of JSON null yields null.
         /// </summary>
         public async Task<List<ProductResult>> GetProduct(string site, string token)
         {
@@ -63,8 +63,7 @@ namespace BOSSDashboard.Service
                 var body = result.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    // This compares the enum name, so only status 500 matches.
-                    if (result.StatusCode.ToString() != "InternalServerError")
+                    if (result.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<List<ProductResult>>(body);
                         return res;
@@ -83,8 +82,8 @@ namespace BOSSDashboard.Service
             }
         }
         /// <summary>
-        /// Returns a new empty Product when the service answers 500, and the deserialized body for
-        /// any other status.
+        /// Returns a new empty Product when the service answers an error status, and the
+        /// deserialized body for a success.
         /// </summary>
         public async Task<Product> GetProductById(int id, string token)
         {
@@ -106,7 +105,7 @@ namespace BOSSDashboard.Service
                 var body = result.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.StatusCode.ToString() != "InternalServerError")
+                    if (result.IsSuccessStatusCode)
                     {
                         Product = JsonConvert.DeserializeObject<Product>(body);
                         return Product;
@@ -126,8 +125,7 @@ namespace BOSSDashboard.Service
 
 
         /// <summary>
-        /// Returns 1 for any status other than 500 and 0 for 500, so a 400 or 401 still counts as
-        /// 1.
+        /// Returns 1 for a success status and 0 for an error status, such as 400, 401 or 500.
         /// </summary>
         public async Task<int> UpdateProduct(Product prod, string token)
         {
@@ -151,7 +149,7 @@ namespace BOSSDashboard.Service
                 var body = result.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.StatusCode.ToString() != "InternalServerError")
+                    if (result.IsSuccessStatusCode)
                     {
                         res = 1;
                         return res;
@@ -192,7 +190,7 @@ namespace BOSSDashboard.Service
                 var body = result.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.StatusCode.ToString() != "InternalServerError")
+                    if (result.IsSuccessStatusCode)
                     {
                         res = 1;
                         return res;
@@ -231,7 +229,7 @@ namespace BOSSDashboard.Service
                 var body = result.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.StatusCode.ToString() != "InternalServerError")
+                    if (result.IsSuccessStatusCode)
                     {
                         res = 1;
                         return res;
@@ -273,7 +271,7 @@ namespace BOSSDashboard.Service
                 var body = result.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.StatusCode.ToString() != "InternalServerError")
+                    if (result.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<List<ProductResult>>(body);
                         return res;

@@ -54,10 +54,8 @@ namespace BOSSDashboard.Service
                     var response = await client.SendAsync(request);
                     var responses = response;
                     var content = responses.Content.ReadAsStringAsync().Result;
-                    // Only a 500 status is treated as failure; any other status, such as 401 or
-                    // 404, has its body parsed as a list, and a non-JSON body throws from
-                    // DeserializeObject.
-                    if (content != null && responses.StatusCode.ToString() != "InternalServerError")
+                    // An error status, such as 401 or 404, returns the empty list.
+                    if (content != null && responses.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<List<SiteBillModel>>(content);
                         return res;
@@ -87,9 +85,7 @@ namespace BOSSDashboard.Service
                     var data = "";
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                    // The e-mail is appended unescaped, so characters such as '+' or '&' change
-                    // the query the server receives.
-                    var builder = new UriBuilder(new Uri(UrlApi + "UsersCard?email="+nik));
+                    var builder = new UriBuilder(new Uri(UrlApi + "UsersCard?email="+Uri.EscapeDataString(nik ?? "")));
                     var request = new HttpRequestMessage(HttpMethod.Get, builder.Uri)
                     {
                         Content =
@@ -99,9 +95,9 @@ namespace BOSSDashboard.Service
                     var response = await client.SendAsync(request);
                     var responses = response;
                     var content = responses.Content.ReadAsStringAsync().Result;
-                    // As in GetSite, only 500 yields the empty default card; any other status body
-                    // is deserialized, and a body of "null" yields null.
-                    if (content != null && responses.StatusCode.ToString() != "InternalServerError")
+                    // As in GetSite, an error status yields the empty default card; a body of
+                    // "null" yields null.
+                    if (content != null && responses.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<UserCardModel>(content);
                         return res;
@@ -144,10 +140,9 @@ namespace BOSSDashboard.Service
                     var response = await client.SendAsync(request);
                     var responses = response;
                     var content = responses.Content.ReadAsStringAsync().Result;
-                    // Because content is checked for both null and "" in one AND, this condition
-                    // is never true, so every response that arrives, whatever its status, yields
-                    // 1; failures surface only as exceptions.
-                    if (content == null && responses.StatusCode.ToString() == "NotFound" && content == "")
+                    // An error status or an empty reply yields 0; transport failures surface as
+                    // exceptions.
+                    if (content == null || !responses.IsSuccessStatusCode || content == "")
                         return 0;
                     else
                         return 1;

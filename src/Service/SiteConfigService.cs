@@ -41,8 +41,7 @@ namespace BOSSDashboard.Service
 
         }
         /// <summary>
-        /// Returns the configuration rows for one site. site is appended to the query unencoded, so
-        /// it must not contain URL-reserved characters such as &amp; or #.
+        /// Returns the configuration rows for one site; an error status gives the empty list.
         /// </summary>
         public async Task<List<SiteConfigModelcs>> GetSiteConfig(string site, string token)
         {
@@ -54,16 +53,14 @@ namespace BOSSDashboard.Service
                     var json = "";
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                    var Ruri = new UriBuilder(new Uri(UrlApi + "SiteConfig/getbysite?site=" + site));
+                    var Ruri = new UriBuilder(new Uri(UrlApi + "SiteConfig/getbysite?site=" + Uri.EscapeDataString(site ?? "")));
                     var requestMsg = new HttpRequestMessage(HttpMethod.Get, Ruri.Uri);
                     requestMsg.Content = new StringContent(json, Encoding.UTF8, "application/json");
                     var response = await client.SendAsync(requestMsg);
                     var responseString = response.Content.ReadAsStringAsync().Result;
                     if (responseString != null)
                     {
-                        // Only a 500 status counts as failure. Any other status, including 401 or
-                        // 404, has its body deserialized, which throws on a non-JSON error body.
-                        if (response.StatusCode.ToString() != "InternalServerError")
+                        if (response.IsSuccessStatusCode)
                         {
                             // An empty body deserializes to null, so callers can receive null
                             // instead of the empty list.
@@ -85,8 +82,8 @@ namespace BOSSDashboard.Service
             }
         }
         /// <summary>
-        /// Returns 1 when the API answers with any status except 500, and 0 on 500. The response
-        /// body is not inspected.
+        /// Returns 1 when the API answers with a success status, and 0 on an error status. The
+        /// response body is not inspected.
         /// </summary>
         public async Task<int> Add(SiteConfigModelcs conf, string token)
         {
@@ -105,7 +102,7 @@ namespace BOSSDashboard.Service
                     var responseString = response.Content.ReadAsStringAsync().Result;
                     if (responseString != null)
                     {
-                        if (response.StatusCode.ToString() != "InternalServerError")
+                        if (response.IsSuccessStatusCode)
                         {
                             res = 1;
                             return res;
@@ -125,7 +122,7 @@ namespace BOSSDashboard.Service
             }
         }
         /// <summary>
-        /// Same result rule as Add: 1 for any status other than 500, else 0. The record to update
+        /// Same result rule as Add: 1 for a success status, else 0. The record to update
         /// is identified by the serialized model, not by the URL.
         /// </summary>
         public async Task<int> Put(SiteConfigModelcs conf, string token)
@@ -145,7 +142,7 @@ namespace BOSSDashboard.Service
                     var responseString = response.Content.ReadAsStringAsync().Result;
                     if (responseString != null)
                     {
-                        if (response.StatusCode.ToString() != "InternalServerError")
+                        if (response.IsSuccessStatusCode)
                         {
                             res = 1;
                             return res;
@@ -205,8 +202,8 @@ namespace BOSSDashboard.Service
             }
         }
         /// <summary>
-        /// Deletes by id in the path. Returns 1 for any status other than 500, including 404 for an
-        /// unknown id.
+        /// Deletes by id in the path. Returns 1 for a success status, and 0 on an error status such
+        /// as 404 for an unknown id.
         /// </summary>
         public async Task<int> Del(int id, string token)
         {
@@ -225,7 +222,7 @@ namespace BOSSDashboard.Service
                     var responseString = response.Content.ReadAsStringAsync().Result;
                     if (responseString != null)
                     {
-                        if (response.StatusCode.ToString() != "InternalServerError")
+                        if (response.IsSuccessStatusCode)
                         {
                             res = 1;
                             return res;

@@ -36,8 +36,8 @@ namespace BOSSDashboard.Service
         }
 
         /// <summary>
-        /// Fetches one site's record. Any status other than 500 is deserialized, and an empty body
-        /// yields null. A 500 yields an empty Site.
+        /// Fetches one site's record. A success status is deserialized, and an empty body yields
+        /// null. An error status yields an empty Site.
         /// </summary>
         public async Task<Site> GetSite(string site, string token)
         {
@@ -49,16 +49,14 @@ namespace BOSSDashboard.Service
                     var json = "";
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                    // site is appended unencoded, so URL-reserved characters in it change the
-                    // query.
-                    var Ruri = new UriBuilder(new Uri(UrlApi + "site/getsitedata?site=" + site));
+                    var Ruri = new UriBuilder(new Uri(UrlApi + "site/getsitedata?site=" + Uri.EscapeDataString(site ?? "")));
                     var requestMsg = new HttpRequestMessage(HttpMethod.Get, Ruri.Uri);
                     requestMsg.Content = new StringContent(json, Encoding.UTF8, "application/json");
                     var response = await client.SendAsync(requestMsg);
                     var responseString = response.Content.ReadAsStringAsync().Result;
                     if (responseString != null)
                     {
-                        if (response.StatusCode.ToString() != "InternalServerError")
+                        if (response.IsSuccessStatusCode)
                         {
                             res = JsonConvert.DeserializeObject<Site>(responseString);
                             return res;
@@ -79,7 +77,8 @@ namespace BOSSDashboard.Service
         }
 
         /// <summary>
-        /// Returns 1 for any status other than 500 and 0 for 500. The body of the reply is ignored.
+        /// Returns 1 for a success status and 0 for an error status. The body of the reply is
+        /// ignored.
         /// </summary>
         public async Task<int> UpdateSite(Site site, string token)
         {
@@ -98,7 +97,7 @@ namespace BOSSDashboard.Service
                     var responseString = response.Content.ReadAsStringAsync().Result;
                     if (responseString != null)
                     {
-                        if (response.StatusCode.ToString() != "InternalServerError")
+                        if (response.IsSuccessStatusCode)
                         {
                             res = 1;
                             return res;

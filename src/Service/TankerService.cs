@@ -47,9 +47,9 @@ namespace BOSSDashboard.Service
                 req.Content = new StringContent(str, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                // An InternalServerError response leaves the empty model created above in place.
-                // Any other status has its body passed to the deserializer.
-                if (result != null && response.StatusCode.ToString() != "InternalServerError")
+                // An error status leaves the empty model created above in place. A success has its
+                // body passed to the deserializer.
+                if (result != null && response.IsSuccessStatusCode)
                 {
                     res = JsonConvert.DeserializeObject<TankerModel>(result);
                     return res;
@@ -65,7 +65,7 @@ namespace BOSSDashboard.Service
 
         }
         /// <summary>
-        /// Lists the tankers of one site. On InternalServerError it returns an empty list rather
+        /// Lists the tankers of one site. On an error status it returns an empty list rather
         /// than null.
         /// </summary>
         public async Task<List<TankerModel>>get(string site, string token)
@@ -78,14 +78,12 @@ namespace BOSSDashboard.Service
                 var str = "";
                 client.DefaultRequestHeaders.Add("Authorization", "Bearer" + " " + token);
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                // The site is appended to the query string as it is, so the caller must pass a
-                // value that is already URL-safe.
-                var builder = new UriBuilder(new Uri(UrlApi + "tanker/get?site=" + site));
+                var builder = new UriBuilder(new Uri(UrlApi + "tanker/get?site=" + Uri.EscapeDataString(site ?? "")));
                 var req = new HttpRequestMessage(HttpMethod.Get, builder.Uri);
                 req.Content = new StringContent(str, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                if (result != null && response.StatusCode.ToString() != "InternalServerError")
+                if (result != null && response.IsSuccessStatusCode)
                 {
                     res = JsonConvert.DeserializeObject<List<TankerModel>>(result);
                     return res;
@@ -122,7 +120,7 @@ namespace BOSSDashboard.Service
 
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                if (result != null && response.StatusCode.ToString() != "NotFound" && result != "")
+                if (result != null && response.IsSuccessStatusCode && result != "")
                 {
                     // Returns 1 for success and 0 otherwise. Transport failures and timeouts are
                     // thrown, never turned into 0.
@@ -155,7 +153,7 @@ namespace BOSSDashboard.Service
 
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                if (result != null && response.StatusCode.ToString() != "NotFound" && result != "")
+                if (result != null && response.IsSuccessStatusCode && result != "")
                 {
                     return 1;
                 }
@@ -189,7 +187,7 @@ namespace BOSSDashboard.Service
 
                 var response = await client.SendAsync(req);
                 var result = response.Content.ReadAsStringAsync().Result;
-                if (result != null && response.StatusCode.ToString() != "NotFound" && result != "")
+                if (result != null && response.IsSuccessStatusCode && result != "")
                 {
                     return 1;
                 }

@@ -9,24 +9,29 @@ namespace OnereportApi
 {
     /// <summary>
     /// Depots, tankers, dongles and the calibration (terra) records of a site. An unknown id is
-    /// refused in the shape that each calling service reads as failure.
+    /// refused in the shape that each calling service reads as failure; a save that lacks its
+    /// required field answers 400 with a message.
     /// </summary>
     public static class Master2Routes
     {
         public static void Map(WebApplication app, Store store)
         {
-            foreach (var (path, table) in new[] { ("Depo", "depots"), ("Tanker", "tankers") })
+            foreach (var (path, table, key) in new[] { ("Depo", "depots", "depocode"), ("Tanker", "tankers", "platnumber") })
             {
                 app.MapGet($"/onereport/{path}/get", (string site) => Reply(Array(store.List(table, r => Text(r, "site") == site))));
 
                 app.MapGet($"/onereport/{path}/getbyid", (long id) => One(store.Get(table, id)));
 
-                app.MapPost($"/onereport/{path}/insert", async (HttpRequest request) => Reply(store.Insert(table, await Body(request))));
+                app.MapPost($"/onereport/{path}/insert", async (HttpRequest request) =>
+                {
+                    var row = await Body(request);
+                    return Missing(row, key) ?? Reply(store.Insert(table, row));
+                });
 
                 app.MapPost($"/onereport/{path}/update", async (HttpRequest request) =>
                 {
                     var row = await Body(request);
-                    return store.Update(table, row) ? Reply(row) : Results.NotFound();
+                    return Missing(row, key) ?? (store.Update(table, row) ? Reply(row) : Results.NotFound());
                 });
 
                 app.MapPost($"/onereport/{path}/delete", async (HttpRequest request) =>
@@ -62,15 +67,23 @@ namespace OnereportApi
 
             app.MapGet("/onereport/terra/getterra", (string site) => Reply(Array(store.List("terra", r => Text(r, "site") == site))));
 
-            app.MapPost("/onereport/terra/insertterra", async (HttpRequest request) => Reply(store.Insert("terra", await Body(request))));
+            app.MapPost("/onereport/terra/insertterra", async (HttpRequest request) =>
+            {
+                var row = await Body(request);
+                return Missing(row, "notes") ?? Reply(store.Insert("terra", row));
+            });
 
-            // TerraController counts only 500 as a failed save.
             app.MapPost("/onereport/terra/updateterra", async (HttpRequest request) =>
             {
                 var row = await Body(request);
-                return store.Update("terra", row) ? Reply(row) : Results.StatusCode(500);
+                return store.Update("terra", row) ? Reply(row) : Results.NotFound();
             });
         }
+
+        /// <summary>
+        /// A 400 reply naming the field when the row leaves it blank; null when it is filled.
+        /// </summary>
+        private static IResult Missing(JsonObject row, string field) => string.IsNullOrWhiteSpace(Text(row, field)) ? Reply(new JsonObject { ["message"] = field + " belum diisi" }, 400) : null;
 
         /// <summary>
         /// The {"code", "status", "data"} envelope of the dongle routes; no data is an unknown id.

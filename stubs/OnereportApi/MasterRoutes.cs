@@ -9,8 +9,8 @@ namespace OnereportApi
 {
     /// <summary>
     /// Master data of a site: web users, the site's record, products, site configuration and shift
-    /// definitions. A refused save answers 400 where DataRequest calls (any failure status counts)
-    /// and 500 where the older services call (they count only 500 as failure).
+    /// definitions. A refused save answers 400; a delete of an unknown id answers 404 (400 for
+    /// shifts).
     /// </summary>
     public static class MasterRoutes
     {
@@ -26,19 +26,19 @@ namespace OnereportApi
             app.MapPut("/onereport/site", async (HttpRequest request) =>
             {
                 var site = await Body(request);
-                return !string.IsNullOrWhiteSpace(Text(site, "name")) && store.Update("sites", site, "site") ? Results.Ok() : Results.StatusCode(500);
+                return !string.IsNullOrWhiteSpace(Text(site, "name")) && store.Update("sites", site, "site") ? Results.Ok() : Results.StatusCode(400);
             });
 
             // ProductResult reads execution_time as a DateTime, so it must be a time of day.
             app.MapGet("/onereport/product/getproductbysite/{site}", (string site) => Reply(Array(store.List("products", r => Text(r, "site") == site).OrderBy(r => Num(r, "productnumber")))));
             app.MapGet("/onereport/product/getbyid/{id}", (long id) => One(store.Get("products", id)));
-            Saves(app, store, "/onereport/product", "products", 500, r => !string.IsNullOrWhiteSpace(Text(r, "productname")) && Num(r, "productnumber") > 0 && TimeSpan.TryParse(Text(r, "execution_time"), out _), "site", "productnumber");
-            app.MapDelete("/onereport/product", (long id) => Gone(store, "products", id, 500));
+            Saves(app, store, "/onereport/product", "products", 400, r => !string.IsNullOrWhiteSpace(Text(r, "productname")) && Num(r, "productnumber") > 0 && TimeSpan.TryParse(Text(r, "execution_time"), out _), "site", "productnumber");
+            app.MapDelete("/onereport/product", (long id) => Gone(store, "products", id, 404));
 
             // SiteConfigService.GetById's caller sets a field on what it reads, so an unknown id gives {}.
             app.MapGet("/onereport/SiteConfig/get", (long id) => store.Get("siteconfig", id) is JsonObject row ? Reply(row) : Reply(new JsonObject(), 404));
-            Saves(app, store, "/onereport/siteconfig", "siteconfig", 500, r => Stamp(store, r), "site", "paramname");
-            app.MapDelete("/onereport/siteconfig/{id}", (long id) => Gone(store, "siteconfig", id, 500));
+            Saves(app, store, "/onereport/siteconfig", "siteconfig", 400, r => Stamp(store, r), "site", "paramname");
+            app.MapDelete("/onereport/siteconfig/{id}", (long id) => Gone(store, "siteconfig", id, 404));
 
             // Rows of "shifts" keep their shape (no dayname; hours "HH:mm:ss"): the day name is joined
             // from "days" for the list only.

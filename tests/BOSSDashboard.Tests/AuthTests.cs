@@ -53,6 +53,18 @@ namespace BOSSDashboard.Tests
         }
 
         [Fact]
+        public async Task OlderSignInHasNoMenuSoOtherScreensSendItToLogin()
+        {
+            using var host = new TestHost();
+            await host.Post("/Auth/Login", new Dictionary<string, string> { ["employeeNumber"] = TestHost.Email, ["password"] = TestHost.Password, ["terminalCode"] = TestHost.SiteCode });
+            foreach (var url in new[] { "/Depo/Index", "/Tanker/Index", "/Dongle/Index", "/Shift/Shift", "/SiteConfig/Index", "/Terra/DataTerra", "/Product/Products", "/Profile/Index", "/Users/Index", "/Report/ReportHarian", "/ReportRecap/Index" })
+            {
+                // LoginWebBoss sends a signed-in session on to Home/Index.
+                Assert.Equal("/Home/Index", (await host.Client.GetAsync(url)).RequestMessage.RequestUri.AbsolutePath);
+            }
+        }
+
+        [Fact]
         public async Task SignOutGuardsTheProtectedPages()
         {
             using var host = new TestHost();

@@ -120,11 +120,25 @@ namespace BOSSDashboard.Tests
         }
 
         [Fact]
+        public async Task SavesThatTheServerRefusesShowTheFailureToast()
+        {
+            using var host = new TestHost(With("depots", new JsonObject { ["id"] = 1, ["site"] = TestHost.SiteCode, ["depocode"] = "D1", ["deponame"] = "Depo Lama" }));
+            await host.SignIn();
+            var depot = await Text(host.Post("/Depo/InsertDepo", new Dictionary<string, string> { ["site"] = TestHost.SiteCode, ["deponame"] = "Tanpa Kode" }, "/Depo/InsertDepo"));
+            Assert.Contains("Gagal Tambah Data", depot);
+            Assert.DoesNotContain("Tanpa Kode", depot);
+            Assert.Contains("Gagal Update Data", await Text(host.Post("/Depo/UpdateDepo", new Dictionary<string, string> { ["id"] = "1", ["deponame"] = "Depo Ubah" })));
+            Assert.Contains("Gagal Tambah Data", await Text(host.Post("/Tanker/InsertTanker", new Dictionary<string, string> { ["site"] = TestHost.SiteCode, ["drivername"] = "Agus" })));
+            Assert.Contains("Gagal Update Data", await Text(host.Post("/Tanker/UpdateTanker", new Dictionary<string, string> { ["id"] = "1", ["drivername"] = "Agus" })));
+            Assert.Contains("Gagal Simpan Data", await Text(host.Post("/Terra/AddTerra", new Dictionary<string, string> { ["status"] = "1" }, "/Terra/AddTerra")));
+        }
+
+        [Fact]
         public async Task SavesOfRecordsThatAreGoneShowTheFailureToast()
         {
             using var host = new TestHost();
             await host.SignIn();
-            Assert.Contains("Gagal Update Data", await Text(host.Post("/Depo/UpdateDepo", new Dictionary<string, string> { ["id"] = "5", ["deponame"] = "Depo" })));
+            Assert.Contains("Gagal Update Data", await Text(host.Post("/Depo/UpdateDepo", new Dictionary<string, string> { ["id"] = "5", ["depocode"] = "D5", ["deponame"] = "Depo" })));
             Assert.Contains("Gagal Hapus Data", await Text(host.Post("/Tanker/DeleteTanker", new Dictionary<string, string> { ["id"] = "5" })));
 
             // DongleService reads the failure from the envelope's status false.

@@ -154,6 +154,8 @@ namespace BOSSDashboard.Tests
             fields["val"] = "750000";
             var edited = await Page(await host.Post("/SiteConfig/Edit", fields, "/SiteConfig/Edit?id=2"));
             Assert.Contains("<td>750000</td>", edited);
+            fields["paramname"] = "LIMITSETOR";
+            Assert.Contains("Gagal Tambah Data", await Page(await host.Post("/SiteConfig/Edit", fields, "/SiteConfig/Edit?id=2")));
             Assert.DoesNotContain("<td>500000</td>", edited);
             Assert.Contains(TestHost.Email + " " + TestHost.Now.ToString("yyyy-MM-dd"), edited);
 
@@ -161,6 +163,7 @@ namespace BOSSDashboard.Tests
             var deleted = await Page(await host.Post("/SiteConfig/Delete", new Dictionary<string, string> { ["id"] = "2" }, "/SiteConfig/Delete?id=2"));
             Assert.Contains("Sukses Delete Data", deleted);
             Assert.DoesNotContain("MAXPRESET", deleted);
+            Assert.Contains("Gagal Delete Data", await Page(await host.Post("/SiteConfig/Delete", new Dictionary<string, string> { ["id"] = "2" }, "/SiteConfig/Delete?id=1")));
             Assert.Contains("<td>LIMITSETOR</td>", deleted);
         }
 
