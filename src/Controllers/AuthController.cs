@@ -80,7 +80,7 @@ namespace BOSSDashboard.Controllers
                             var result = response.Content.ReadAsStringAsync().Result;
                             var outputcookies = "";
 
-                            var matchingValues = response.Headers.SingleOrDefault(header => header.Key == "Set-Cookie").Value;
+                            var matchingValues = response.Headers.SingleOrDefault(header => header.Key == "Set-Cookie").Value ?? Enumerable.Empty<string>();
                             foreach (var item in matchingValues)
                             {
                                 var cut = item.Split(";");

@@ -53,8 +53,7 @@ namespace BOSSDashboard.Data
             
         }
         /// <summary>
-        /// Returns false only for 404, 400 or an exception; any other status, including 500 or 401,
-        /// counts as success.
+        /// Returns false for an error status or an exception.
         /// </summary>
         public async Task<bool> UbahPassword(ChangePassword changePassword)
         {
@@ -75,7 +74,7 @@ namespace BOSSDashboard.Data
                     var responseBody = response.Content.ReadAsStringAsync().Result;
                     var status = response.StatusCode.ToString();
                     // StatusCode.ToString() is the enum name, so it is never null or empty.
-                    if (status == null || status == "NotFound" || status == "" || status == "BadRequest")
+                    if (status == null || !response.IsSuccessStatusCode || status == "")
                     {
                         return false;
                     }
@@ -112,9 +111,8 @@ namespace BOSSDashboard.Data
                     request.Content = new StringContent(json, Encoding.UTF8, "application/json");
                     var response = await client.SendAsync(request);
                     var DataResult = response.Content.ReadAsStringAsync().Result;
-                    // Only 404 or an empty body is failure; other error statuses that have a body
-                    // count as success.
-                    if (DataResult == null || response.StatusCode.ToString() == "NotFound" || DataResult == "")
+                    // An error status or an empty body is failure.
+                    if (DataResult == null || !response.IsSuccessStatusCode || DataResult == "")
                     {
                         return false;
                     }

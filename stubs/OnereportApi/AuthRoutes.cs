@@ -39,7 +39,11 @@ namespace OnereportApi
                 {
                     return Reply(new JsonObject { ["message"] = "User ID / Password salah" }, 401);
                 }
-                response.Headers.SetCookie = ".AspNetCore.Cookies=" + store.IssueToken(Text(user, "site")) + "; path=/; httponly";
+                // A user whose row has "cookie": false gets no session cookie.
+                if (Text(user, "cookie") != "false")
+                {
+                    response.Headers.SetCookie = ".AspNetCore.Cookies=" + store.IssueToken(Text(user, "site")) + "; path=/; httponly";
+                }
                 return Reply(Employee(store, user));
             });
 
@@ -47,9 +51,13 @@ namespace OnereportApi
             {
                 var change = await Body(request);
                 var user = store.List("users", u => Text(u, "email") == Text(change, "employeeNumber") && Text(u, "password") == Text(change, "oldPassword")).FirstOrDefault();
-                if (user == null || string.IsNullOrEmpty(Text(change, "newPassword")))
+                if (user == null)
                 {
-                    return Reply(new JsonObject { ["message"] = "Password lama tidak sesuai" }, 400);
+                    return Reply(new JsonObject { ["message"] = "Password lama tidak sesuai" }, 401);
+                }
+                if (string.IsNullOrEmpty(Text(change, "newPassword")))
+                {
+                    return Reply(new JsonObject { ["message"] = "Password baru belum diisi" }, 400);
                 }
                 store.Update("users", new JsonObject { ["id"] = Num(user, "id"), ["password"] = Text(change, "newPassword") });
                 return Reply(new JsonObject { ["message"] = "Password diubah" });

@@ -41,7 +41,9 @@ namespace BOSSDashboard.Tests
         [Fact]
         public async Task OlderSignInChecksTheSite()
         {
-            using var host = new TestHost();
+            var data = TestHost.Data();
+            data["users"][1]["cookie"] = false;
+            using var host = new TestHost(data);
             var fields = new Dictionary<string, string> { ["employeeNumber"] = TestHost.Email, ["password"] = TestHost.Password, ["terminalCode"] = "0000000" };
             var unknown = await host.Post("/Auth/Login", fields);
             Assert.Contains("Data SPBU Tidak Terdaftar", await unknown.Content.ReadAsStringAsync());
@@ -50,6 +52,12 @@ namespace BOSSDashboard.Tests
             var known = await host.Post("/Auth/Login", fields);
             Assert.Equal("/Home/Index", known.RequestMessage.RequestUri.AbsolutePath);
             Assert.Contains("Admin Uji", await known.Content.ReadAsStringAsync());
+
+            fields["employeeNumber"] = "spv@spbu.id";
+            fields["password"] = "spv123";
+            var noCookie = await host.Post("/Auth/Login", fields);
+            Assert.Equal("/Home/Index", noCookie.RequestMessage.RequestUri.AbsolutePath);
+            Assert.Contains("Spv Uji", await noCookie.Content.ReadAsStringAsync());
         }
 
         [Fact]
