@@ -141,9 +141,9 @@ namespace BOSSDashboard.Controllers
             else
             {
                 _toastNotification.AddErrorToastMessage("Gagal Simpan Data", new NToastNotify.NotyOptions { Timeout = 3 });
-                // The view is returned without the posted model and without EmployeeName or Menu,
-                // so the form is shown empty after a failed save.
-                return View();
+                ViewBag.EmployeeName = employeeName;
+                ViewData["Menu"] = datamenu;
+                return View(usr);
             }
             
         }

@@ -29,8 +29,8 @@ namespace BOSSDashboard.Service
         }
 
         /// <summary>
-        /// Fetches a user by email and site, passed as path segments. A 500 or 404 returns an empty
-        /// Users object rather than null, and other failures propagate.
+        /// Fetches a user by email and site, passed as path segments. An error status returns an
+        /// empty Users object rather than null, and other failures propagate.
         /// </summary>
         public async Task<Users> GetUsers(string email,string site, string token)
         {
@@ -61,8 +61,7 @@ namespace BOSSDashboard.Service
                 var content = response.Content.ReadAsStringAsync().Result;
                 var statusCode = response.StatusCode.ToString();
 
-                if (statusCode.ToString() == "InternalServerError" ||
-                    statusCode.ToString() == "NotFound" || statusCode == null)
+                if (!response.IsSuccessStatusCode || statusCode == null)
                 {
                     return result;
                 }

@@ -71,10 +71,21 @@ namespace BOSSDashboard.Tests
             Assert.Equal("/Users/AddUsers", taken.RequestMessage.RequestUri.AbsolutePath);
             Assert.Contains("Gagal Simpan Data", form);
             Assert.Contains("name=\"password\"", form);
+            Assert.Contains("Menu Akun", form);
 
             var clash = await Page(await host.Post("/Users/Ubah", new Dictionary<string, string> { ["id"] = "2", ["email"] = TestHost.Email, ["name"] = "Spv Uji", ["site"] = TestHost.SiteCode }, "/Users/Ubah?email=spv@spbu.id"));
             Assert.Contains("Gagal Ubah Data", clash);
             Assert.Contains("spv@spbu.id", clash);
+        }
+
+        [Fact]
+        public async Task UserReadRefusedByTheServerOpensAnEmptyForm()
+        {
+            using var host = new TestHost(Data());
+            await host.Post("/Auth/Login", new Dictionary<string, string> { ["employeeNumber"] = TestHost.Email, ["password"] = TestHost.Password, ["terminalCode"] = TestHost.SiteCode });
+            var form = await host.Client.GetAsync("/Users/Ubah?email=spv@spbu.id");
+            Assert.True(form.IsSuccessStatusCode);
+            Assert.DoesNotContain("Spv Uji", await Page(form));
         }
 
         [Fact]
