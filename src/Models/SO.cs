@@ -67,9 +67,9 @@ namespace BOSSDashboard.Models
     {
         public string lang { get; set; }
         /// <summary>
-        /// Declared bool, so a string timezone in the JSON would fail to deserialize.
+        /// object, since the server sends false when no timezone is set and its name otherwise.
         /// </summary>
-        public bool tz { get; set; }
+        public object tz { get; set; }
         public int uid { get; set; }
     }
 }

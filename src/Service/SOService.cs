@@ -85,7 +85,7 @@ namespace BOSSDashboard.Service
                     requestMsg.Content = new StringContent(json, Encoding.UTF8, "application/json");
                     var response = await client.SendAsync(requestMsg);
                     var responseString = response.Content.ReadAsStringAsync().Result;
-                    if (responseString != null || response.StatusCode.ToString() != "NotFound" || responseString != "")
+                    if (responseString != null && response.IsSuccessStatusCode && responseString != "")
                     {
                         result = JsonConvert.DeserializeObject<SOModelData>(responseString);
                         return result;
@@ -122,7 +122,7 @@ namespace BOSSDashboard.Service
                     var response = await client.SendAsync(requestMsg);
                     var responseString = response.Content.ReadAsStringAsync().Result;
 
-                    if (responseString != null || response.StatusCode.ToString() != "NotFound" || responseString != "")
+                    if (responseString != null && response.IsSuccessStatusCode && responseString != "")
                     {
                         LogRes = JsonConvert.DeserializeObject<OdooLoginRespon>(responseString);
                         // Headers.ToString includes every Set-Cookie line, so the regex finds the
