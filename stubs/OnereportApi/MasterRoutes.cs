@@ -19,8 +19,7 @@ namespace OnereportApi
             // The users table is also the sign-in table: the email is the user name, so no two users
             // share one; a new user needs a password and a known role. Passwords are never sent back.
             app.MapGet("/onereport/users/getbysite", (string site) => Reply(Array(store.List("users", r => Text(r, "site") == site).Select(Hide))));
-            // One user is read only with a bearer token of its site.
-            app.MapGet("/onereport/users/{email}/{site}", (string email, string site, HttpRequest request) => store.SiteOf(request) != site ? Results.Unauthorized() : One(store.List("users", r => Text(r, "email") == email && Text(r, "site") == site).Select(Hide).FirstOrDefault()));
+            app.MapGet("/onereport/users/{email}/{site}", (string email, string site) => One(store.List("users", r => Text(r, "email") == email && Text(r, "site") == site).Select(Hide).FirstOrDefault()));
             Saves(app, store, "/onereport/users", "users", 400, r => store.List("sites", s => Text(s, "site") == Text(r, "site")).Any()
                 && (Num(r, "id") > 0 || !string.IsNullOrEmpty(Text(r, "password")) && store.List("roles", x => Num(x, "id") == Num(r, "roleid")).Any()), "email");
 

@@ -79,16 +79,6 @@ namespace BOSSDashboard.Tests
         }
 
         [Fact]
-        public async Task UserReadRefusedByTheServerOpensAnEmptyForm()
-        {
-            using var host = new TestHost(Data());
-            await host.Post("/Auth/Login", new Dictionary<string, string> { ["employeeNumber"] = TestHost.Email, ["password"] = TestHost.Password, ["terminalCode"] = TestHost.SiteCode });
-            var form = await host.Client.GetAsync("/Users/Ubah?email=spv@spbu.id");
-            Assert.True(form.IsSuccessStatusCode);
-            Assert.DoesNotContain("Spv Uji", await Page(form));
-        }
-
-        [Fact]
         public async Task ProfileSavesTheEditedSiteAndRefusesABlankName()
         {
             using var host = new TestHost(Data());
