@@ -67,7 +67,7 @@ namespace BOSSDashboard.Service
                     var res = await client.SendAsync(request);
                     var resouttr = res;
                     var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null || (resouttr.StatusCode.ToString() != "NotFound" || output != ""))
+                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
                     {
                         _LimitasiData = JsonConvert.DeserializeObject<List<LimitasiData>>(output);
                         return _LimitasiData;
@@ -107,7 +107,7 @@ namespace BOSSDashboard.Service
                     var res = await client.SendAsync(request);
                     var resouttr = res;
                     var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null || (resouttr.StatusCode.ToString() != "NotFound" || output != ""))
+                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<List<deposit>>(output);
                         return deposit;
@@ -147,7 +147,7 @@ namespace BOSSDashboard.Service
                     var res = await client.SendAsync(request);
                     var resouttr = res;
                     var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null || (resouttr.StatusCode.ToString() != "NotFound" || output != ""))
+                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<deposit>(output);
                         return deposit;
@@ -185,7 +185,7 @@ namespace BOSSDashboard.Service
                     var res = await client.SendAsync(request);
                     var resouttr = res;
                     var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null || (resouttr.StatusCode.ToString() != "NotFound" || output != ""))
+                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
                     {
                         _koreksi = JsonConvert.DeserializeObject<List<BOSSDashboard.Models.koreksi>>(output);
                         return _koreksi;
@@ -223,7 +223,7 @@ namespace BOSSDashboard.Service
                     var res = await client.SendAsync(request);
                     var resouttr = res;
                     var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null || (resouttr.StatusCode.ToString() != "NotFound" || output != ""))
+                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<List<lessdepositdebt>>(output);
                         return deposit;
@@ -263,7 +263,7 @@ namespace BOSSDashboard.Service
                     var res = await client.SendAsync(request);
                     var resouttr = res;
                     var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null || (resouttr.StatusCode.ToString() != "NotFound" || output != ""))
+                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<lessdepositdebt>(output);
                         return deposit;
@@ -311,7 +311,7 @@ namespace BOSSDashboard.Service
                     // second time into the typed list.
                     string replydata = Newtonsoft.Json.JsonConvert.SerializeObject(data);
 
-                    if (output != null || (resouttr.StatusCode.ToString() != "NotFound" || output != ""))
+                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
                     {
                         _koreksi = JsonConvert.DeserializeObject<List<BOSSDashboard.Models.correctionhistoryppob>>(replydata);
                         return _koreksi;

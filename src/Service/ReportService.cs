@@ -170,14 +170,14 @@ namespace BOSSDashboard.Service
             var row = await Transaction(transactionnumber, null, site);
             var koreksi = await Trans.GetKoreksi(transactionnumber, site);
             return await Pdf(site, "Struk Refund / Koreksi", null, null, null, PaperKind.A5, row == null ? Missing : Receipt(row),
-                koreksi == null ? "<p>Data koreksi tidak ditemukan</p>" : Pairs("Tanggal Koreksi", koreksi.tanggal, "Pembayaran Awal", koreksi.sourcepayment, "Pembayaran Baru", koreksi.targetpayment,
+                koreksi?.notransactions == null ? "<p>Data koreksi tidak ditemukan</p>" : Pairs("Tanggal Koreksi", koreksi.tanggal, "Pembayaran Awal", koreksi.sourcepayment, "Pembayaran Baru", koreksi.targetpayment,
                     "Merchant", koreksi.targetmerchant, "Kode Approval", koreksi.approvalcode, "Jumlah Koreksi (Rp)", koreksi.amount, "Dibuat oleh", koreksi.createdby));
         }
 
         public async Task<byte[]> GenerateDepositStruk(string id, string site)
         {
             var row = await Depo.GetSetoran(id, site);
-            return await Pdf(site, "Struk Setoran", null, null, null, PaperKind.A5, row == null ? Missing : Pairs("Nomor Setoran", row.transactionnumber, "Waktu", row.date.ToString("dd-MM-yyyy HH:mm"),
+            return await Pdf(site, "Struk Setoran", null, null, null, PaperKind.A5, row?.transactionnumber == null ? Missing : Pairs("Nomor Setoran", row.transactionnumber, "Waktu", row.date.ToString("dd-MM-yyyy HH:mm"),
                 "Tanggal Bisnis", row.bizdate.ToString("dd-MM-yyyy"), "Shift", row.shiftworkday, "Operator", row.operatornumber, "Kasir", row.cashiername, "Jenis", row.type,
                 "Jumlah (Rp)", row.amount, "Setoran Terakhir", row.islastdeposit == 1 ? "Ya" : "Tidak"));
         }

@@ -55,10 +55,10 @@ namespace BOSSDashboard.Service
                     requestMsg.Content = new StringContent(json, Encoding.UTF8, "application/json");
                     var response = await client.SendAsync(requestMsg);
                     var responseString = response.Content.ReadAsStringAsync().Result;
-                    if (responseString != null || response.StatusCode.ToString() != "NotFound" || responseString != "")
+                    if (responseString != null && response.IsSuccessStatusCode && responseString != "")
                     {
-                        // The reply is deserialized whatever its status. An empty body gives null,
-                        // and a non-JSON error page throws, which propagates to the caller.
+                        // Only a success reply with a body is read; an error status or an empty
+                        // body gives the empty list.
                         _Tank = JsonConvert.DeserializeObject<List<Stock>>(responseString);
                         return _Tank;
                     }

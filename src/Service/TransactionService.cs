@@ -175,7 +175,7 @@ namespace BOSSDashboard.Service
                 var content = response.Content.ReadAsStringAsync().Result;
                 var statusCode = response.StatusCode.ToString();
 
-                if (content != null || (statusCode.ToString() != "NotFound" || content != ""))
+                if (content != null && (response.IsSuccessStatusCode && content != ""))
                 {
                     _koreksi = JsonConvert.DeserializeObject<BOSSDashboard.Models.koreksi>(content);
                     return _koreksi;
@@ -226,7 +226,7 @@ namespace BOSSDashboard.Service
                 // not JSON throws here instead of returning an empty list.
                 dynamic datas = JsonConvert.DeserializeObject<object>(content);
 
-                var datajson = JsonConvert.SerializeObject(datas.data);
+                var datajson = JsonConvert.SerializeObject(datas?.data);
                         
                 if (statusCode.ToString() == "InternalServerError" ||
                     statusCode.ToString() == "NotFound" || statusCode == null)
@@ -279,7 +279,7 @@ namespace BOSSDashboard.Service
 
                 dynamic datas = JsonConvert.DeserializeObject<object>(content);
 
-                var datajson = JsonConvert.SerializeObject(datas.data);
+                var datajson = JsonConvert.SerializeObject(datas?.data);
 
                 if (statusCode.ToString() == "InternalServerError" ||
                     statusCode.ToString() == "NotFound" || statusCode == null)
@@ -343,8 +343,8 @@ namespace BOSSDashboard.Service
         }
 
         /// <summary>
-        /// Submits partner input with the bearer token. It returns 0 on a 500 or 404 and 1 for any
-        /// other status, without reading the response body.
+        /// Submits partner input with the bearer token. It returns 0 on an error status and 1 on a
+        /// success status, without reading the response body.
         /// </summary>
         public async Task<int> UpdateTerra(TerraInput terra, string token)
         {
@@ -372,13 +372,11 @@ namespace BOSSDashboard.Service
                 var content = response.Content.ReadAsStringAsync().Result;
                 var statusCode = response.StatusCode.ToString();
 
-                if (statusCode.ToString() == "InternalServerError" ||
-                    statusCode.ToString() == "NotFound" || statusCode == null)
+                if (!response.IsSuccessStatusCode)
                 {
                     return 0;
                 }
 
-                // Every status other than 500 and 404 lands here, including 4xx codes such as 401.
                 return 1;
             }
             catch (Exception ex)

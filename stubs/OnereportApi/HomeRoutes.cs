@@ -69,7 +69,7 @@ namespace OnereportApi
                 var limit = store.List("siteconfig", r => Text(r, "site") == Text(filter, "site") && Text(r, "paramname") == "LIMITSETOR").Select(r => Num(r, "val")).FirstOrDefault();
                 var deposits = store.Deposits(filter);
                 var sales = store.Sales(filter);
-                return Reply(Array(sales.GroupBy(r => Text(r, "operatornumber")).OrderBy(g => g.Key).Select(g =>
+                return Rows(sales.GroupBy(r => Text(r, "operatornumber")).OrderBy(g => g.Key).Select(g =>
                 {
                     var amount = g.Sum(r => Num(r, "amount"));
                     var deposit = deposits.Where(r => Text(r, "operatornumber") == g.Key).Sum(r => Num(r, "amount"));
@@ -82,7 +82,7 @@ namespace OnereportApi
                         ["deposit"] = deposit,
                         ["persentase"] = limit == 0 ? 0 : Math.Round((amount - deposit) * 100 / limit, 2)
                     };
-                })));
+                }));
             });
         }
     }

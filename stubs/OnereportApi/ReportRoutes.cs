@@ -14,14 +14,13 @@ namespace OnereportApi
     {
         public static void Map(WebApplication app, Store store)
         {
-            // The rows of a table in a report filter, bare or in a {"data": [...]} envelope.
+            // The rows of a table in a report filter, bare or in a {"data": [...]} envelope (404 if none).
             void MapFilter(string path, string table, bool envelope, System.Func<JsonObject, bool> where = null)
             {
                 app.MapPost("/onereport/" + path, async (HttpRequest request) =>
                 {
                     var filter = await Body(request);
-                    var rows = Array(store.List(table, r => InFilter(r, filter) && (where == null || where(r))));
-                    return Reply(envelope ? new JsonObject { ["data"] = rows } : rows);
+                    return Rows(store.List(table, r => InFilter(r, filter) && (where == null || where(r))), envelope);
                 });
             }
 
@@ -43,7 +42,7 @@ namespace OnereportApi
                 var names = store.List("transactions", r => Text(r, "site") == site);
                 string Paid(JsonObject r) => koreksi.LastOrDefault(k => Text(k, "notransactions") == Text(r, "transactionnumber")) is JsonObject k ? Text(k, "targetpayment") : Text(r, "paymenttype");
                 (string day, double shift, string op) Key(JsonObject r) => (Text(r, "bizdate").Substring(0, 10), Num(r, "shiftworkday"), Text(r, "operatornumber"));
-                return Reply(Array(sales.Concat(deposits).Select(Key).Distinct().OrderBy(k => k).Select((k, i) => new JsonObject
+                return Rows(sales.Concat(deposits).Select(Key).Distinct().OrderBy(k => k).Select((k, i) => new JsonObject
                 {
                     ["id"] = i + 1,
                     ["site"] = site,
@@ -53,15 +52,15 @@ namespace OnereportApi
                     ["operatorname"] = names.Where(r => Text(r, "operatornumber") == k.op).Select(r => Text(r, "operatorname")).FirstOrDefault(),
                     ["amount"] = sales.Where(r => Key(r) == k && Paid(r) == "cash").Sum(r => Num(r, "amount")),
                     ["deposit"] = deposits.Where(r => Key(r) == k).Sum(r => Num(r, "amount"))
-                })));
+                }));
             });
 
-            // One deposit of a site by its id or its number.
+            // One deposit of a site by its id or its number (and below, the correction of a transaction), or 404 with a message.
             app.MapPost("/onereport/deposit/getsetoranbysite", (string nosetoran, string site) =>
-                One(store.List("deposits", r => Text(r, "site") == site && Num(r, "deleted") == 0 && (Text(r, "id") == nosetoran || Text(r, "transactionnumber") == nosetoran)).FirstOrDefault()));
+                One(store.List("deposits", r => Text(r, "site") == site && Num(r, "deleted") == 0 && (Text(r, "id") == nosetoran || Text(r, "transactionnumber") == nosetoran)).FirstOrDefault(), "Data tidak ditemukan"));
 
             app.MapGet("/onereport/report/getkoreksibyTransactions", (string transactionnumber, string site) =>
-                One(store.List("koreksi", r => Text(r, "site") == site && Text(r, "notransactions") == transactionnumber).LastOrDefault()));
+                One(store.List("koreksi", r => Text(r, "site") == site && Text(r, "notransactions") == transactionnumber).LastOrDefault(), "Data tidak ditemukan"));
 
             // A transaction of a site by number, and by delivery date where tanggal is given.
             app.MapGet("/onereport/report/gettransactionbynumber", (string transactionnumber, string tanggal, string site) =>

@@ -27,7 +27,7 @@ namespace OnereportApi
             app.MapPost("/onereport/deposit/getdeposit", async (HttpRequest request) =>
             {
                 var filter = await Body(request);
-                return Reply(Array(store.Deposits(filter)));
+                return Rows(store.Deposits(filter));
             });
         }
     }

@@ -154,9 +154,19 @@ namespace OnereportApi
         public static IResult Reply(JsonNode node, int status = 200) => Results.Text(node?.ToJsonString() ?? "", "application/json", null, status);
 
         /// <summary>
-        /// The row as a reply, or 404 with an empty body where there is none.
+        /// The row as a reply, or 404 where there is none, with the message as its body where given.
         /// </summary>
-        public static IResult One(JsonObject row) => row == null ? Results.NotFound() : Reply(row);
+        public static IResult One(JsonObject row, string missing = null) => row == null ? Results.NotFound(missing) : Reply(row);
+
+        /// <summary>
+        /// The rows as a reply, bare or in a {"data": [...]} envelope, or 404 with a message where
+        /// there are none.
+        /// </summary>
+        public static IResult Rows(IEnumerable<JsonObject> rows, bool envelope = false)
+        {
+            var array = Array(rows);
+            return array.Count == 0 ? Reply(new JsonObject { ["message"] = "Data tidak ditemukan" }, 404) : Reply(envelope ? new JsonObject { ["data"] = array } : array);
+        }
 
         public static JsonArray Array(IEnumerable<JsonObject> rows) => new JsonArray(rows.Cast<JsonNode>().ToArray());
     }

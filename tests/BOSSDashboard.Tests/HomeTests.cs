@@ -145,5 +145,17 @@ namespace BOSSDashboard.Tests
             Assert.Contains("<td>OP01</td><td>Andi</td><td class=\"num\">40</td>", page);
             Assert.DoesNotContain("Limit", page);
         }
+
+        [Fact]
+        public async Task AShiftWithoutSalesOrDepositsYetShowsNoneOfThem()
+        {
+            var data = Data();
+            data["transactions"] = new JsonArray();
+            data["deposits"] = new JsonArray();
+            using var host = new TestHost(data);
+            await host.SignIn();
+            Assert.Contains("<table id=\"OprTransaksi\">", await host.Get("/Home/PersentaseOperator?status=false"));
+            Assert.Equal("0", await host.Get("/Home/GetSetoran"));
+        }
     }
 }

@@ -162,6 +162,7 @@ namespace BOSSDashboard.Tests
             Assert.Contains("qris 1 20 200.000", text);
             Assert.DoesNotContain("debit", text);
             Assert.Contains("Total 4 36,50 375.000", text);
+            Assert.Contains("cash 1 30 300.000", await Report("ReportSettlement", Shift(2)));
         }
 
         [Fact]
@@ -223,6 +224,7 @@ namespace BOSSDashboard.Tests
             Assert.Contains("OP01 Andi 150.000 150.000 0", text);
             Assert.Contains("OP02 Dewi 25.000 80.000 55.000", text);
             Assert.Contains("Total 175.000 230.000 55.000", text);
+            Assert.Contains("Total 0 0 0", await Report("KurangLebihSetor", Shift(3)));
         }
 
         [Fact]
@@ -283,6 +285,7 @@ namespace BOSSDashboard.Tests
             Assert.Contains("PPOB2 OP02 qris cash 51.500", text);
             Assert.Contains("Total 72.000", text);
             Assert.Contains("cash 2 72.000", text);
+            Assert.Contains("Shift 2", await Report("Reportppob", Shift(2)));
         }
 
         [Fact]
@@ -310,6 +313,7 @@ namespace BOSSDashboard.Tests
             Assert.Contains("Nomor TRX2", text);
             Assert.Contains("Pembayaran Awal debit Pembayaran Baru cash", text);
             Assert.Contains("Jumlah Koreksi (Rp) 50.000", text);
+            Assert.Contains("Data koreksi tidak ditemukan", await Receipt("/Report/refund?transactionnumber=TRX3"));
         }
 
         [Fact]
@@ -318,6 +322,7 @@ namespace BOSSDashboard.Tests
             var text = await Receipt("/Report/strukdeposit?id=3");
             Assert.Contains("Operator OP02", text);
             Assert.Contains("Jumlah (Rp) 30.000 Setoran Terakhir Ya", text);
+            Assert.Contains("Data tidak ditemukan", await Receipt("/Report/strukdeposit?id=9"));
         }
     }
 }
