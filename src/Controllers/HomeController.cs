@@ -633,7 +633,7 @@ namespace BOSSDashboard.Controllers
             }
             else
             {
-                return View("~/Auth/LoginWebBoss");
+                return Redirect("~/Auth/LoginWebBoss");
             }
         }
 

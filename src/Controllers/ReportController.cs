@@ -129,7 +129,7 @@ namespace BOSSDashboard.Controllers
             {
                 data = data.Where(a => a.ShiftId == _TransactionReq.ShiftId).ToList();
             }
-            if (_TransactionReq.Date != null)
+            if (_TransactionReq.Date != default)
             {
                 data = data.Where(a => a.Date.Date == _TransactionReq.Date.Date).ToList();
             }
@@ -202,7 +202,7 @@ namespace BOSSDashboard.Controllers
                     var operator1 = GetDeposit.Where(x => x.islastdeposit == 1 && x.operatornumber == item.Key).FirstOrDefault();
                     if(operator1 != null)
                     {
-                        isoperatornotdeposit = "";
+                        continue;
                     }
                     else
                     {
@@ -216,7 +216,6 @@ namespace BOSSDashboard.Controllers
                         ViewBag.shiftworkday = _combo.ShiftToCombo();
                         ViewData["Menu"] = datamenu;
                         ViewData["Informasi"] = "Setoran terakhir Operator belum di Catat !!"+ isoperatornotdeposit;
-                        return View(repor);
                     }
                 }
                     
@@ -402,7 +401,7 @@ namespace BOSSDashboard.Controllers
 
             // Get Current Shift
             var GetShiftMonitoring = await Shf.GetShiftSite(_rep, TokenUser);
-            var H1 = GetShiftMonitoring.Where(x => DateTime.Parse(x.open) <= BizDateNow && DateTime.Parse(x.close) >= BizDateNow).Select(x => x.shiftid).FirstOrDefault();
+            var H1 = GetShiftMonitoring?.Where(x => DateTime.Parse(x.open) <= BizDateNow && DateTime.Parse(x.close) >= BizDateNow).Select(x => x.shiftid).FirstOrDefault();
             if (H1 == 0)
             {
                 H1 = 3;
@@ -445,7 +444,7 @@ namespace BOSSDashboard.Controllers
                 stream.Seek(0, SeekOrigin.Begin);
 
                 contentType = (workbook.GetType() == typeof(XSSFWorkbook)) ? "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet" : "application/vnd.ms-excel";
-                return File(stream.ToArray(), contentType, "RekapTransaksi_" + DateTime.Now.ToString() + ((workbook.GetType() == typeof(XSSFWorkbook)) ? ".xlsx" : "xls"));
+                return File(stream.ToArray(), contentType, "RekapTransaksi_" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ((workbook.GetType() == typeof(XSSFWorkbook)) ? ".xlsx" : ".xls"));
             }
             finally
             {
@@ -541,7 +540,7 @@ namespace BOSSDashboard.Controllers
 
                 string dateStr = Dt.ToString("ddMMyyyy");
                 
-                return File(stream.ToArray(), contentType, "LAPORANKURSET_" + dateStr + ((workbook.GetType() == typeof(XSSFWorkbook)) ? ".xlsx" : "xls"));
+                return File(stream.ToArray(), contentType, "LAPORANKURSET_" + dateStr + ((workbook.GetType() == typeof(XSSFWorkbook)) ? ".xlsx" : ".xls"));
             }
             finally
             {
@@ -586,7 +585,7 @@ namespace BOSSDashboard.Controllers
                 DateTime EndDate = Convert.ToDateTime(filterreport.EndDate);
                 var PeriodStar = StartDate.ToString("ddMMyyyy");
                 var PeriodEnd = EndDate.ToString("ddMMyyyy");
-                return File(stream.ToArray(), contentType, "LAPORANKURSETBYPERIODE_" + PeriodStar + "-" + PeriodEnd + ((workbook.GetType() == typeof(XSSFWorkbook)) ? ".xlsx" : "xls"));
+                return File(stream.ToArray(), contentType, "LAPORANKURSETBYPERIODE_" + PeriodStar + "-" + PeriodEnd + ((workbook.GetType() == typeof(XSSFWorkbook)) ? ".xlsx" : ".xls"));
             }
             finally
             {
