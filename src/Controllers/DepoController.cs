@@ -17,7 +17,7 @@ using BOSSDashboard.Sessions;
 
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
     public class DepoController : Controller
     {
         private readonly ILogger<DepoController> _logger;
@@ -58,7 +58,7 @@ namespace BOSSDashboard.Controllers
 			var dataMenu = _session.GetString("AksesMenu");
             if (dataMenu == null)
             {
-                // A constructor cannot redirect: datamenu stays null and OnActionExecuting sends
+                // A constructor cannot redirect: datamenu stays null and [Auth(Menu = true)] sends
                 // the request to login.
                 this.RedirectToAction("~/Auth/LoginWebBoss");
                 return;
@@ -68,17 +68,6 @@ namespace BOSSDashboard.Controllers
             // controller.
             List<BOSSDashboard.ServiceModel.Model.Menu> dtmenu = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(dataMenu);
             datamenu = dtmenu;
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
         private string UrlOneReport;
         private string siteCode;

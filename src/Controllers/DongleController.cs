@@ -11,9 +11,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using BOSSDashboard.Sessions;
 
 namespace BOSSDashboard.Controllers
 {
+    [Auth(Menu = true)]
     public class DongleController : Controller
     {
         private readonly IConfiguration _config;
@@ -57,17 +59,6 @@ namespace BOSSDashboard.Controllers
             }
 
 
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
         public async Task<IActionResult> IndexAsync()
         {

@@ -21,7 +21,7 @@ namespace BOSSDashboard.Controllers
     /// Every action requires the Auth filter; the constructor reads session values, so it assumes
     /// the filter's checks have run before any action body uses them.
     /// </summary>
-    [Auth]
+    [Auth(Menu = true)]
     public class ProductController : Controller
     {
         #region Variable
@@ -72,7 +72,7 @@ namespace BOSSDashboard.Controllers
             utc = Convert.ToInt32(_session.GetString("utc"));
             _toastNotification = toastNotification;
             string stAkses = _session.GetString("AksesMenu");
-            // When "AksesMenu" is absent, datamenu stays null and OnActionExecuting redirects.
+            // When "AksesMenu" is absent, datamenu stays null and [Auth(Menu = true)] redirects.
             if (stAkses == null)
             {
                 RedirectToAction("~/Auth/LoginWebBoss");
@@ -82,17 +82,6 @@ namespace BOSSDashboard.Controllers
             var convertedAkses = JsonSerializer.Deserialize<List<Menu>>(stAkses);
             datamenu = convertedAkses;
 
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
         #endregion
         #region Product

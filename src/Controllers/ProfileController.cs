@@ -21,7 +21,7 @@ namespace BOSSDashboard.Controllers
     /// As in the product pages, the constructor depends on session values that the Auth filter is
     /// expected to guard.
     /// </summary>
-    [Auth]
+    [Auth(Menu = true)]
     public class ProfileController : Controller
     {
         #region Variable
@@ -62,7 +62,7 @@ namespace BOSSDashboard.Controllers
             utc = Convert.ToInt32(_session.GetString("utc"));
             _toastNotification = toastNotification;
             string stAkses = _session.GetString("AksesMenu");
-            // A missing menu leaves datamenu null, and OnActionExecuting redirects.
+            // A missing menu leaves datamenu null, and [Auth(Menu = true)] redirects.
             if (stAkses == null)
             {
                 RedirectToAction("~/Auth/LoginWebBoss");
@@ -71,17 +71,6 @@ namespace BOSSDashboard.Controllers
             var convertedAkses = JsonSerializer.Deserialize<List<Menu>>(stAkses);
             datamenu = convertedAkses;
 
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
         #endregion
         #region Site

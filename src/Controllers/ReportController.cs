@@ -27,7 +27,7 @@ using System.Data;
 
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
     public class ReportController : Controller
     {
         private ISession _session => _httpContextAccessor.HttpContext.Session;
@@ -98,17 +98,6 @@ namespace BOSSDashboard.Controllers
             }
 
             _reportservice = reportExportService;
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
 
         [HttpGet]

@@ -21,7 +21,7 @@ using System.Net.Http.Headers;
 
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
     public class ReportRecapController : Controller
     {
         /// <summary>
@@ -85,7 +85,7 @@ namespace BOSSDashboard.Controllers
             Trans = new TransactionService(config);
             string menu = _session.GetString("AksesMenu");
 
-            // When the session holds no "AksesMenu", datamenu stays null and OnActionExecuting
+            // When the session holds no "AksesMenu", datamenu stays null and [Auth(Menu = true)]
             // sends the request to login.
             if (menu == null)
             {
@@ -97,17 +97,6 @@ namespace BOSSDashboard.Controllers
                 // any action runs.
                 datamenu = JsonSerializer.Deserialize<List<Menu>>(menu);
 
-            }
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
             }
         }
 

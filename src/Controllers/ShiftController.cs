@@ -18,7 +18,7 @@ using NToastNotify;
 
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
     public class ShiftController : Controller
     {
         private readonly ILogger<ShiftController> _logger;
@@ -68,22 +68,11 @@ namespace BOSSDashboard.Controllers
             string dataJsonmenu = _session.GetString("AksesMenu");
             if (dataJsonmenu == null)
             {
-               // A constructor cannot return an action result; OnActionExecuting redirects.
+               // A constructor cannot return an action result; [Auth(Menu = true)] redirects.
                RedirectToAction("~/Auth/LoginWebBoss");
                return;
             }
             datamenu = JsonSerializer.Deserialize<List<Menu>>(dataJsonmenu);
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
 
         [HttpGet]

@@ -15,7 +15,7 @@ using Microsoft.Extensions.Logging;
 
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
     public class SiteConfigController : Controller
     {
         private readonly IHttpContextAccessor _httpContextAccessor;
@@ -59,7 +59,7 @@ namespace BOSSDashboard.Controllers
             utc = Convert.ToInt32(_session.GetString("utc"));
             _toastNotification = toastNotification;
             var OmenuString = _session.GetString("AksesMenu");
-            // On this early return datamenu stays null, and OnActionExecuting sends the request
+            // On this early return datamenu stays null, and [Auth(Menu = true)] sends the request
             // to login.
             if (OmenuString == null)
             {
@@ -70,17 +70,6 @@ namespace BOSSDashboard.Controllers
             // deserialization throws and the controller cannot be constructed.
             var JmenuString = JsonSerializer.Deserialize<List<Menu>>(OmenuString);
             datamenu = JmenuString;
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ using System;
 
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
     public class TankerController : Controller
     {
         private readonly ILogger<TankerController> _logger;
@@ -63,24 +63,13 @@ namespace BOSSDashboard.Controllers
             if (DataSessionMenu == null)
             {
                 // A constructor cannot redirect: with no "AksesMenu" in session datamenu stays
-                // null and OnActionExecuting sends the request to login.
+                // null and [Auth(Menu = true)] sends the request to login.
                 this.RedirectToAction("~/Auth/LoginWebBoss");
             }
             else
             {
                 List<Menu> Datamenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(DataSessionMenu);
                 datamenu = Datamenu;
-            }
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
             }
         }
 

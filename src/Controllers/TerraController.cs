@@ -22,7 +22,7 @@ using BOSSDashboard.ServiceModel.Model;
 
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
     public class TerraController : Controller
     {
         #region Propertis
@@ -78,7 +78,7 @@ namespace BOSSDashboard.Controllers
             _Dr = new DataRequest(_config);
 
             // The menu list is kept in session as JSON under "AksesMenu"; when the key is absent,
-            // datamenu stays null and OnActionExecuting sends the request to login.
+            // datamenu stays null and [Auth(Menu = true)] sends the request to login.
             string stringMenu = _session.GetString("AksesMenu");
             if(stringMenu == null)
             {
@@ -87,17 +87,6 @@ namespace BOSSDashboard.Controllers
             }
             var dataMenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(stringMenu);
             datamenu = dataMenu;
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
         #endregion Constructor
 

@@ -33,7 +33,7 @@ using NPOI.SS.Util;
 #pragma warning disable IDE0044 // Add readonly modifier
 namespace BOSSDashboard.Controllers
 {
-    [Auth]
+    [Auth(Menu = true)]
 
     public class UsersController : Controller
     {
@@ -94,7 +94,7 @@ namespace BOSSDashboard.Controllers
             if (_menu == null)
             {
                 // A constructor cannot redirect; this skips menu parsing, leaving datamenu null,
-                // and OnActionExecuting sends the request to login.
+                // and [Auth(Menu = true)] sends the request to login.
                 this.RedirectToAction("~/Auth/LoginWebBoss");
                 return;
             }
@@ -103,17 +103,6 @@ namespace BOSSDashboard.Controllers
             List<BOSSDashboard.ServiceModel.Model.Menu> datajson = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(_menu);
             datamenu = datajson;
 
-        }
-        /// <summary>
-        /// A session without the menu is sent to login before any action runs; the constructor
-        /// cannot return a redirect itself.
-        /// </summary>
-        public override void OnActionExecuting(Microsoft.AspNetCore.Mvc.Filters.ActionExecutingContext context)
-        {
-            if (datamenu == null)
-            {
-                context.Result = Redirect("~/Auth/LoginWebBoss");
-            }
         }
         [HttpGet]
         public async Task<IActionResult> IndexAsync()
