@@ -70,7 +70,7 @@ namespace BOSSDashboard.Service
                 // endpoints, which return a bare array.
                 string Results = JsonConvert.SerializeObject(jsonObjectResponse.data);
 
-                if (status.ToString() == "InternalServerError" || status.ToString() == "NotFound" || status == null)
+                if (status == "InternalServerError" || status == "NotFound" || status == null)
                 {
                     return _result;
                 }

@@ -65,9 +65,8 @@ namespace BOSSDashboard.Service
                     var request = new HttpRequestMessage(HttpMethod.Post, builder.Uri);
                     request.Content = new StringContent(JsonStr, Encoding.UTF8, "application/json");
                     var res = await client.SendAsync(request);
-                    var resouttr = res;
-                    var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
+                    var output = res.Content.ReadAsStringAsync().Result;
+                    if (output != null && (res.IsSuccessStatusCode && output != ""))
                     {
                         _LimitasiData = JsonConvert.DeserializeObject<List<LimitasiData>>(output);
                         return _LimitasiData;
@@ -105,9 +104,8 @@ namespace BOSSDashboard.Service
                     var request = new HttpRequestMessage(HttpMethod.Post, builder.Uri);
                     request.Content = new StringContent(JsonStr, Encoding.UTF8, "application/json");
                     var res = await client.SendAsync(request);
-                    var resouttr = res;
-                    var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
+                    var output = res.Content.ReadAsStringAsync().Result;
+                    if (output != null && (res.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<List<deposit>>(output);
                         return deposit;
@@ -145,9 +143,8 @@ namespace BOSSDashboard.Service
                     var request = new HttpRequestMessage(HttpMethod.Post, builder.Uri);
                     request.Content = new StringContent(JsonStr, Encoding.UTF8, "application/json");
                     var res = await client.SendAsync(request);
-                    var resouttr = res;
-                    var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
+                    var output = res.Content.ReadAsStringAsync().Result;
+                    if (output != null && (res.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<deposit>(output);
                         return deposit;
@@ -183,9 +180,8 @@ namespace BOSSDashboard.Service
                     var request = new HttpRequestMessage(HttpMethod.Post, builder.Uri);
                     request.Content = new StringContent(JsonStr, Encoding.UTF8, "application/json");
                     var res = await client.SendAsync(request);
-                    var resouttr = res;
-                    var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
+                    var output = res.Content.ReadAsStringAsync().Result;
+                    if (output != null && (res.IsSuccessStatusCode && output != ""))
                     {
                         _koreksi = JsonConvert.DeserializeObject<List<BOSSDashboard.Models.koreksi>>(output);
                         return _koreksi;
@@ -221,9 +217,8 @@ namespace BOSSDashboard.Service
                     var request = new HttpRequestMessage(HttpMethod.Post, builder.Uri);
                     request.Content = new StringContent(JsonStr, Encoding.UTF8, "application/json");
                     var res = await client.SendAsync(request);
-                    var resouttr = res;
-                    var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
+                    var output = res.Content.ReadAsStringAsync().Result;
+                    if (output != null && (res.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<List<lessdepositdebt>>(output);
                         return deposit;
@@ -261,9 +256,8 @@ namespace BOSSDashboard.Service
                     var request = new HttpRequestMessage(HttpMethod.Get, builder.Uri);
                     request.Content = new StringContent(JsonStr, Encoding.UTF8, "application/json");
                     var res = await client.SendAsync(request);
-                    var resouttr = res;
-                    var output = resouttr.Content.ReadAsStringAsync().Result;
-                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
+                    var output = res.Content.ReadAsStringAsync().Result;
+                    if (output != null && (res.IsSuccessStatusCode && output != ""))
                     {
                         deposit = JsonConvert.DeserializeObject<lessdepositdebt>(output);
                         return deposit;
@@ -300,9 +294,8 @@ namespace BOSSDashboard.Service
                     var request = new HttpRequestMessage(HttpMethod.Post, builder.Uri);
                     request.Content = new StringContent(JsonStr, Encoding.UTF8, "application/json");
                     var res = await client.SendAsync(request);
-                    var resouttr = res;
-                    var output = resouttr.Content.ReadAsStringAsync().Result;
-                    string status = resouttr.StatusCode.ToString();
+                    var output = res.Content.ReadAsStringAsync().Result;
+                    string status = res.StatusCode.ToString();
                     // The body is parsed as loose JSON before any status check. A body that is not
                     // JSON therefore throws here, and the exception is rethrown by the catch.
                     dynamic resultpos = Newtonsoft.Json.JsonConvert.DeserializeObject(output);
@@ -311,7 +304,7 @@ namespace BOSSDashboard.Service
                     // second time into the typed list.
                     string replydata = Newtonsoft.Json.JsonConvert.SerializeObject(data);
 
-                    if (output != null && (resouttr.IsSuccessStatusCode && output != ""))
+                    if (output != null && (res.IsSuccessStatusCode && output != ""))
                     {
                         _koreksi = JsonConvert.DeserializeObject<List<BOSSDashboard.Models.correctionhistoryppob>>(replydata);
                         return _koreksi;

@@ -59,11 +59,10 @@ namespace BOSSDashboard.Service
                 // Sends the GET with a JSON content type and an empty body.
                 request.Content = new StringContent(ReqString, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(request);
-                var result = response;
-                var body = result.Content.ReadAsStringAsync().Result;
+                var body = response.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<List<ProductResult>>(body);
                         return res;
@@ -101,11 +100,10 @@ namespace BOSSDashboard.Service
                 var request = new HttpRequestMessage(HttpMethod.Get, builder.Uri);
                 request.Content = new StringContent(ReqString, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(request);
-                var result = response;
-                var body = result.Content.ReadAsStringAsync().Result;
+                var body = response.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         Product = JsonConvert.DeserializeObject<Product>(body);
                         return Product;
@@ -145,11 +143,10 @@ namespace BOSSDashboard.Service
                 var request = new HttpRequestMessage(HttpMethod.Put, builder.Uri);
                 request.Content = new StringContent(ReqString, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(request);
-                var result = response;
-                var body = result.Content.ReadAsStringAsync().Result;
+                var body = response.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         res = 1;
                         return res;
@@ -186,11 +183,10 @@ namespace BOSSDashboard.Service
                 var request = new HttpRequestMessage(HttpMethod.Post, builder.Uri);
                 request.Content = new StringContent(ReqString, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(request);
-                var result = response;
-                var body = result.Content.ReadAsStringAsync().Result;
+                var body = response.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         res = 1;
                         return res;
@@ -225,11 +221,10 @@ namespace BOSSDashboard.Service
                 var request = new HttpRequestMessage(HttpMethod.Delete, builder.Uri);
                 request.Content = new StringContent(ReqString, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(request);
-                var result = response;
-                var body = result.Content.ReadAsStringAsync().Result;
+                var body = response.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         res = 1;
                         return res;
@@ -267,11 +262,10 @@ namespace BOSSDashboard.Service
                 var request = new HttpRequestMessage(HttpMethod.Get, builder.Uri);
                 request.Content = new StringContent(ReqString, Encoding.UTF8, "application/json");
                 var response = await client.SendAsync(request);
-                var result = response;
-                var body = result.Content.ReadAsStringAsync().Result;
+                var body = response.Content.ReadAsStringAsync().Result;
                 if (body != null)
                 {
-                    if (result.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<List<ProductResult>>(body);
                         return res;

@@ -68,8 +68,7 @@ namespace BOSSDashboard.Service
                         Password = "<odoo-password>"
                     }
                 };
-                var LoginRespon1 = await LoginOdoo(WD);
-                OdooLoginRespon LoginRespon = LoginRespon1;
+                OdooLoginRespon LoginRespon = await LoginOdoo(WD);
                 using (var client = new HttpClient() { Timeout = TimeSpan.FromSeconds(120) })
                 {
                     JsonSerializerSettings jsonsetting = new JsonSerializerSettings();
@@ -96,7 +95,7 @@ namespace BOSSDashboard.Service
             catch (Exception Ex)
             {
                 SOModelData result = new SOModelData { };
-                string aa = Ex.Message;
+                string err = Ex.Message;
                 return result;
             }
         }
@@ -112,13 +111,12 @@ namespace BOSSDashboard.Service
                 {
                     OdooLoginRespon LogRes = new OdooLoginRespon { };
                     JsonSerializerSettings jsonsetting = new JsonSerializerSettings();
-                    var json = "";
                     jsonsetting.DateFormatString = "yyyy-MM-dd";
-                    var Lo = JsonConvert.SerializeObject(filter, jsonsetting);
+                    var json = JsonConvert.SerializeObject(filter, jsonsetting);
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     var Ruri = new UriBuilder(new Uri(URLOdoo + "web/session/authenticate"));
                     var requestMsg = new HttpRequestMessage(HttpMethod.Post, Ruri.Uri);
-                    requestMsg.Content = new StringContent(Lo, Encoding.UTF8, "application/json");
+                    requestMsg.Content = new StringContent(json, Encoding.UTF8, "application/json");
                     var response = await client.SendAsync(requestMsg);
                     var responseString = response.Content.ReadAsStringAsync().Result;
 
@@ -127,9 +125,8 @@ namespace BOSSDashboard.Service
                         LogRes = JsonConvert.DeserializeObject<OdooLoginRespon>(responseString);
                         // Headers.ToString includes every Set-Cookie line, so the regex finds the
                         // session cookie wherever it sits. If the reply has no result object, the
-                        // next assignment throws NullReferenceException, which propagates.
-                        var sesionsid = ExtractSessionId(response.Headers.ToString());
-                        LogRes.result.session_id = sesionsid;
+                        // assignment below throws NullReferenceException, which propagates.
+                        LogRes.result.session_id = ExtractSessionId(response.Headers.ToString());
                         return LogRes;
                     }
                     else return LogRes;
@@ -138,7 +135,7 @@ namespace BOSSDashboard.Service
             catch (Exception Ex)
             {
 
-                string ss = Ex.Message;
+                string err = Ex.Message;
                 throw;
             }
         }

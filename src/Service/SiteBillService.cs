@@ -52,10 +52,9 @@ namespace BOSSDashboard.Service
                     };
 
                     var response = await client.SendAsync(request);
-                    var responses = response;
-                    var content = responses.Content.ReadAsStringAsync().Result;
+                    var content = response.Content.ReadAsStringAsync().Result;
                     // An error status, such as 401 or 404, returns the empty list.
-                    if (content != null && responses.IsSuccessStatusCode)
+                    if (content != null && response.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<List<SiteBillModel>>(content);
                         return res;
@@ -93,11 +92,10 @@ namespace BOSSDashboard.Service
                     };
 
                     var response = await client.SendAsync(request);
-                    var responses = response;
-                    var content = responses.Content.ReadAsStringAsync().Result;
+                    var content = response.Content.ReadAsStringAsync().Result;
                     // As in GetSite, an error status yields the empty default card; a body of
                     // "null" yields null.
-                    if (content != null && responses.IsSuccessStatusCode)
+                    if (content != null && response.IsSuccessStatusCode)
                     {
                         res = JsonConvert.DeserializeObject<UserCardModel>(content);
                         return res;
@@ -138,11 +136,10 @@ namespace BOSSDashboard.Service
                     };
 
                     var response = await client.SendAsync(request);
-                    var responses = response;
-                    var content = responses.Content.ReadAsStringAsync().Result;
+                    var content = response.Content.ReadAsStringAsync().Result;
                     // An error status or an empty reply yields 0; transport failures surface as
                     // exceptions.
-                    if (content == null || !responses.IsSuccessStatusCode || content == "")
+                    if (content == null || !response.IsSuccessStatusCode || content == "")
                         return 0;
                     else
                         return 1;

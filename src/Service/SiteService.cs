@@ -71,7 +71,7 @@ namespace BOSSDashboard.Service
             }
             catch (Exception Ex)
             {
-                string ss = Ex.Message;
+                string err = Ex.Message;
                 throw;
             }
         }
@@ -112,7 +112,7 @@ namespace BOSSDashboard.Service
             }
             catch (Exception Ex)
             {
-                string ss = Ex.Message;
+                string err = Ex.Message;
                 throw;
             }
         }

@@ -66,8 +66,8 @@ namespace BOSSDashboard.Service
                 var content = response.Content.ReadAsStringAsync().Result;
                 var statusCode = response.StatusCode.ToString();
 
-                if (statusCode.ToString() == "InternalServerError" ||
-                    statusCode.ToString() == "NotFound" || statusCode == null)
+                if (statusCode == "InternalServerError" ||
+                    statusCode == "NotFound" || statusCode == null)
                 {
                     return _Transactions;
                 }
@@ -228,8 +228,8 @@ namespace BOSSDashboard.Service
 
                 var datajson = JsonConvert.SerializeObject(datas?.data);
                         
-                if (statusCode.ToString() == "InternalServerError" ||
-                    statusCode.ToString() == "NotFound" || statusCode == null)
+                if (statusCode == "InternalServerError" ||
+                    statusCode == "NotFound" || statusCode == null)
                 {
                     return _Transactions;
                 }
@@ -281,8 +281,8 @@ namespace BOSSDashboard.Service
 
                 var datajson = JsonConvert.SerializeObject(datas?.data);
 
-                if (statusCode.ToString() == "InternalServerError" ||
-                    statusCode.ToString() == "NotFound" || statusCode == null)
+                if (statusCode == "InternalServerError" ||
+                    statusCode == "NotFound" || statusCode == null)
                 {
                     return _Transactions;
                 }
@@ -326,8 +326,8 @@ namespace BOSSDashboard.Service
                 var content = response.Content.ReadAsStringAsync().Result;
                 var statusCode = response.StatusCode.ToString();
 
-                if (statusCode.ToString() == "InternalServerError" ||
-                    statusCode.ToString() == "NotFound" || statusCode == null)
+                if (statusCode == "InternalServerError" ||
+                    statusCode == "NotFound" || statusCode == null)
                 {
                     return _Transactions;
                 }
