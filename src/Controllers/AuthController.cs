@@ -210,8 +210,7 @@ namespace BOSSDashboard.Controllers
                         }
 
                         System.Runtime.Caching.ObjectCache cache = System.Runtime.Caching.MemoryCache.Default;
-                        var menuitem = new List<Menu>();
-                        menuitem = model.menu;
+                        var menuitem = model.menu;
                         string cacheName = "menulist";
 
                         var cacheItemPolicy = new System.Runtime.Caching.CacheItemPolicy();

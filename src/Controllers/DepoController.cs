@@ -45,11 +45,8 @@ namespace BOSSDashboard.Controllers
             gasStationCode = _session.GetString("gasStationCode");
             gasStationAddress = _session.GetString("gasStationAddress");
             TokenUser = _session.GetString("token");
-            // This local shadows the field; the field only takes the configured instance through
-            // the assignment below.
-            DataRequest _Dr = new DataRequest(_config);
+            _Dr = new DataRequest(_config);
             Prod = new DepoService(_config);
-            this._Dr = _Dr;
             // Convert.ToInt32 returns 0 for a null "utc" entry but throws on a non-numeric string.
             utc = Convert.ToInt32(_session.GetString("utc"));
 
@@ -66,8 +63,7 @@ namespace BOSSDashboard.Controllers
             // The menu list is deserialized with System.Text.Json even though Newtonsoft is
             // imported; malformed session JSON throws here and fails construction of the
             // controller.
-            List<BOSSDashboard.ServiceModel.Model.Menu> dtmenu = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(dataMenu);
-            datamenu = dtmenu;
+            datamenu = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(dataMenu);
         }
         private string UrlOneReport;
         private string siteCode;

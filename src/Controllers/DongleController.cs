@@ -54,8 +54,7 @@ namespace BOSSDashboard.Controllers
             }
             else
             {
-                var menuDTO = JsonSerializer.Deserialize<List<Menu>>(menu);
-                datamenu = menuDTO;
+                datamenu = JsonSerializer.Deserialize<List<Menu>>(menu);
             }
 
 

@@ -98,8 +98,7 @@ namespace BOSSDashboard.Controllers
             }
             // Reached only when AksesMenu is in the session. Otherwise datamenu stays null, and
             // every action passes a null Menu to its view.
-            List<ServiceModel.Model.Menu> myDeserializedObj = System.Text.Json.JsonSerializer.Deserialize<List<ServiceModel.Model.Menu>>(getmenu);
-            datamenu = myDeserializedObj;
+            datamenu = System.Text.Json.JsonSerializer.Deserialize<List<ServiceModel.Model.Menu>>(getmenu);
         }
         [HttpGet]
         public IActionResult IndexAsync()

@@ -79,8 +79,7 @@ namespace BOSSDashboard.Controllers
                 return;
             }
             // The session holds the menu as JSON text, and it must deserialize as a list of Menu.
-            var convertedAkses = JsonSerializer.Deserialize<List<Menu>>(stAkses);
-            datamenu = convertedAkses;
+            datamenu = JsonSerializer.Deserialize<List<Menu>>(stAkses);
 
         }
         #endregion
@@ -107,8 +106,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> UpdateProdAsync(Product prod)
         {
-            var hasil = 0;
-            hasil = await Prod.UpdateProduct(prod, TokenUser);
+            var hasil = await Prod.UpdateProduct(prod, TokenUser);
             // Only a result of exactly 1 counts as success. Zero, negative or any other count
             // shows the error notice.
             if (hasil == 1)
@@ -140,8 +138,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> AddProd(Product prod)
         {
-            var hasil = 0;
-            hasil = await Prod.AddProd(prod, TokenUser);
+            var hasil = await Prod.AddProd(prod, TokenUser);
             if (hasil == 1)
             {
                 _toastNotification.AddSuccessToastMessage("Sukses Tambah Data", new NotyOptions
@@ -167,9 +164,8 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> DeleteProd(Product prod)
         {
-            var hasil = 0;
             // Only the id of the posted product is used; any other posted fields are ignored.
-            hasil = await Prod.DeleteProd(prod.id, TokenUser);
+            var hasil = await Prod.DeleteProd(prod.id, TokenUser);
             if (hasil == 1)
             {
                 _toastNotification.AddSuccessToastMessage("Sukses Delete Data", new NotyOptions

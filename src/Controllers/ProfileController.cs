@@ -68,8 +68,7 @@ namespace BOSSDashboard.Controllers
                 RedirectToAction("~/Auth/LoginWebBoss");
                 return;
             }
-            var convertedAkses = JsonSerializer.Deserialize<List<Menu>>(stAkses);
-            datamenu = convertedAkses;
+            datamenu = JsonSerializer.Deserialize<List<Menu>>(stAkses);
 
         }
         #endregion
@@ -93,8 +92,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> Update(Site param)
         {
-            var hasil = 0;
-            hasil = await _Site.UpdateSite(param, TokenUser);
+            var hasil = await _Site.UpdateSite(param, TokenUser);
             // Success means exactly 1. Every other return value falls to the error branch.
             if (hasil == 1)
             {

@@ -69,13 +69,10 @@ namespace BOSSDashboard.Controllers
             siteCode = _session.GetString("siteCode");
             gasStationCode = _session.GetString("gasStationCode");
             TimeoutRequest = Convert.ToInt32(_config.GetValue<string>("TimeoutRequest"));
-            ComboHelper cmbh = new(config, httpContextAccessor);
-            _combo = cmbh;
-            DataRequest dt = new(_config);
-            _Dr = dt;
+            _combo = new(config, httpContextAccessor);
+            _Dr = new(_config);
             TokenUser = _session.GetString("token");
-            OperasionalHelper op = new OperasionalHelper(config, httpContextAccessor);
-            _Opr = op;
+            _Opr = new OperasionalHelper(config, httpContextAccessor);
             _userService = userService;
             _transactionService = transactionService;
 
@@ -92,9 +89,7 @@ namespace BOSSDashboard.Controllers
             }
             else
             {
-                var json = AksesMenu;
-                List<Menu> menus = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(json);
-                datamenu = menus;
+                datamenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(AksesMenu);
             }
 
             _reportservice = reportExportService;
@@ -392,7 +387,7 @@ namespace BOSSDashboard.Controllers
         {
              
             DateTime BizDateNow = DateTime.Now;
-            string BizDate = DateTime.Now.ToString("yyyy-MM-dd").ToString();
+            string BizDate = DateTime.Now.ToString("yyyy-MM-dd");
             var _rep = new ReportFilter();
             _rep.Site = siteCode;
             _rep.BizDate = BizDate;
@@ -401,16 +396,16 @@ namespace BOSSDashboard.Controllers
 
             // Get Current Shift
             var GetShiftMonitoring = await Shf.GetShiftSite(_rep, TokenUser);
-            var H1 = GetShiftMonitoring?.Where(x => DateTime.Parse(x.open) <= BizDateNow && DateTime.Parse(x.close) >= BizDateNow).Select(x => x.shiftid).FirstOrDefault();
-            if (H1 == 0)
+            var shift = GetShiftMonitoring?.Where(x => DateTime.Parse(x.open) <= BizDateNow && DateTime.Parse(x.close) >= BizDateNow).Select(x => x.shiftid).FirstOrDefault();
+            if (shift == 0)
             {
-                H1 = 3;
+                shift = 3;
                 _rep.BizDate = BizDateNow.AddDays(-1).ToString("yyyy-MM-dd");
             }
             // Set resulnya buat first load
             if (GetShiftMonitoring != null)
             {
-                _rep.Shift = int.Parse(H1.ToString());
+                _rep.Shift = shift.Value;
             }
             else
             {
@@ -681,16 +676,13 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> Reportanpr()
         {
 
-            System.DateTime datenow = System.DateTime.Now;
-            string date = System.DateTime.Now.ToString("yyyy-MM-dd").ToString();
+            string date = System.DateTime.Now.ToString("yyyy-MM-dd");
             FilterDetectedCar filterDetectedCar = new FilterDetectedCar();
             filterDetectedCar.site = siteCode;
             filterDetectedCar.startDate = date;
             filterDetectedCar.endDate = date;
             ViewBag.EmployeeName = EmployeeName;
-            FilterDetectedCar model = filterDetectedCar;
-            var replog = await Rep.GetDetectedCar(filterDetectedCar, this.TokenUser);
-            List<DetectedCardModel> data = replog;
+            List<DetectedCardModel> data = await Rep.GetDetectedCar(filterDetectedCar, this.TokenUser);
             int total_trs = data.Count();
             int total_not_valid = data.Count(card => card.license_number != card.validated_license_number);
             int total_valid = data.Count(card => card.license_number == card.validated_license_number);
@@ -700,17 +692,15 @@ namespace BOSSDashboard.Controllers
             ViewData["total_trs"] = total_trs;
             ViewData["total_not_valid"] = total_not_valid;
             ViewData["total_valid"] = total_valid;
-            return View(model);
+            return View(filterDetectedCar);
         }
 
         [HttpPost]
         public async Task<IActionResult> Reportanpr(FilterDetectedCar filter)
         {
             ViewBag.EmployeeName = EmployeeName;
-            FilterDetectedCar model = filter;
             ViewData["Menu"] = datamenu;
-            var result = await Rep.GetDetectedCar(model, this.TokenUser);
-            List<DetectedCardModel> data = result;
+            List<DetectedCardModel> data = await Rep.GetDetectedCar(filter, this.TokenUser);
 
             int total_trs = data.Count();
             int total_not_valid = data.Count(card => card.license_number != card.validated_license_number);
@@ -720,7 +710,7 @@ namespace BOSSDashboard.Controllers
             ViewData["total_trs"] = total_trs;
             ViewData["total_not_valid"] = total_not_valid;
             ViewData["total_valid"] = total_valid;
-            return View(model);
+            return View(filter);
         }
 
     }

@@ -43,7 +43,7 @@ namespace BOSSDashboard.Controllers
         /// exist only until the constructor replaces them.
         /// </summary>
         private ComboHelper _combo = new ComboHelper(null, null);
-        private DataRequest _Dr = new DataRequest((IConfiguration)null);
+        private DataRequest _Dr = new DataRequest(null);
         private string siteCode;
         private string gasStationCode;
         private OperasionalHelper _Opr = new OperasionalHelper(null, null);
@@ -72,13 +72,10 @@ namespace BOSSDashboard.Controllers
             // Convert.ToInt32 turns a missing setting (null) into 0, while a non-numeric value
             // throws FormatException and the controller is never constructed.
             TimeoutRequest = Convert.ToInt32(_config.GetValue<string>("TimeoutRequest"));
-            ComboHelper combos = new ComboHelper(config, httpContextAccessor);
-            _combo = combos;
-            DataRequest dr = new DataRequest(_config);
-            _Dr = dr;
+            _combo = new ComboHelper(config, httpContextAccessor);
+            _Dr = new DataRequest(_config);
             TokenUser = _session.GetString("token");
-            OperasionalHelper op = new OperasionalHelper(config, httpContextAccessor);
-            _Opr = op;
+            _Opr = new OperasionalHelper(config, httpContextAccessor);
             _userService = userService;
             Shf = new ShiftService(config);
             Rep = new ReportService(config);

@@ -131,8 +131,7 @@ namespace BOSSDashboard.Controllers
             // The site always comes from the session, never from the posted form, so a shift is
             // saved against the signed-in user's own site.
             shift.site = siteCode;
-            int status = 0;
-            status = await Sh.SaveShift(shift, TokenUser);
+            int status = await Sh.SaveShift(shift, TokenUser);
 
             // Only a status of exactly 1 counts as success; 0 or any other value shows the failure
             // notice.
@@ -164,8 +163,7 @@ namespace BOSSDashboard.Controllers
             // The session site overwrites any posted site value here as well, which keeps edits
             // tied to the user's site.
             shift.site = siteCode;
-            int status = 0;
-            status = await Sh.UpdateShift(shift, TokenUser);
+            int status = await Sh.UpdateShift(shift, TokenUser);
 
             if (status == 1)
             {
@@ -194,8 +192,7 @@ namespace BOSSDashboard.Controllers
         {
              // Deletion also uses the session site, not a posted one.
              shift.site = siteCode;
-            int status = 0;
-            status = await Sh.DeleteShift(shift, TokenUser);
+            int status = await Sh.DeleteShift(shift, TokenUser);
 
             if (status == 1)
             {

@@ -32,7 +32,7 @@ namespace BOSSDashboard.Controllers
         /// Replaced in the constructor with an instance built from the injected configuration.
         /// </summary>
         private SiteConfigService SConf = new SiteConfigService(null);
-        private DataRequest _Dr = new DataRequest((IConfiguration)null);
+        private DataRequest _Dr = new DataRequest(null);
         private string siteCode;
         private string gasStationCode;
         private string gasStationAddress;
@@ -52,9 +52,8 @@ namespace BOSSDashboard.Controllers
             gasStationCode = _session.GetString("gasStationCode");
             gasStationAddress = _session.GetString("gasStationAddress");
             TokenUser = _session.GetString("token");
-            var apiD = new DataRequest(_config);
             SConf = new SiteConfigService(_config);
-            _Dr = apiD;
+            _Dr = new DataRequest(_config);
             // A missing "utc" entry gives 0, because Convert.ToInt32 returns 0 for a null string.
             utc = Convert.ToInt32(_session.GetString("utc"));
             _toastNotification = toastNotification;
@@ -68,8 +67,7 @@ namespace BOSSDashboard.Controllers
             }
             // The "AksesMenu" session value must be a JSON array of Menu objects, or
             // deserialization throws and the controller cannot be constructed.
-            var JmenuString = JsonSerializer.Deserialize<List<Menu>>(OmenuString);
-            datamenu = JmenuString;
+            datamenu = JsonSerializer.Deserialize<List<Menu>>(OmenuString);
         }
 
         /// <summary>
@@ -79,9 +77,7 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> IndexAsync()
         {
 
-            var Data = await SConf.GetSiteConfig(siteCode, TokenUser);
-            List<SiteConfigModelcs> mySite = Data;
-            ViewData["SiteConfig"] = mySite;
+            ViewData["SiteConfig"] = await SConf.GetSiteConfig(siteCode, TokenUser);
             ViewBag.EmployeeName = EmployeeName;
             ViewData["Menu"] = datamenu;
             SiteConfigModelcs NewSiteConfig = new SiteConfigModelcs();
@@ -93,9 +89,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> AddAsync(SiteConfigModelcs con)
         {
-            int resPut = 0;
-            var data = await SConf.Add(con, TokenUser);
-            resPut = data;
+            int resPut = await SConf.Add(con, TokenUser);
             // Only a result of exactly 1 counts as success; 0 or any other value shows the error
             // notice. Both paths redirect to Index, so the notice is shown on the next page.
             if (resPut == 1)
@@ -113,8 +107,7 @@ namespace BOSSDashboard.Controllers
         [HttpGet]
         public async Task<IActionResult> EditAsync(int id)
         {
-            var data = await SConf.GetById(id, TokenUser);
-            var con = data;
+            var con = await SConf.GetById(id, TokenUser);
             ViewBag.EmployeeName = EmployeeName;
             ViewData["Menu"] = datamenu;
             // The site code is always overwritten with the session's value, whatever the stored
@@ -126,9 +119,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> Edit(SiteConfigModelcs con)
         {
-            int resPut = 0;
-            var data = await SConf.Put(con, TokenUser);
-            resPut = data;
+            int resPut = await SConf.Put(con, TokenUser);
             if (resPut == 1)
             {
                 _toastNotification.AddSuccessToastMessage("Sukses Tambah Data", new NotyOptions { Timeout = 2 });
@@ -144,8 +135,7 @@ namespace BOSSDashboard.Controllers
         [HttpGet]
         public async Task<IActionResult> DeleteAsync(int id)
         {
-            var data = await SConf.GetById(id, TokenUser);
-            var con = data;
+            var con = await SConf.GetById(id, TokenUser);
             ViewBag.EmployeeName = EmployeeName;
             ViewData["Menu"] = datamenu;
             con.site = siteCode;
@@ -155,10 +145,8 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> Delete(SiteConfigModelcs con)
         {
-            int resPut = 0;
             // Only the posted id is sent to the service; the other posted fields are ignored.
-            var data = await SConf.Del(con.id, TokenUser);
-            resPut = data;
+            int resPut = await SConf.Del(con.id, TokenUser);
             if (resPut == 1)
             {
                 _toastNotification.AddSuccessToastMessage("Sukses Delete Data", new NotyOptions { Timeout = 2 });

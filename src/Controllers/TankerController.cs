@@ -27,7 +27,7 @@ namespace BOSSDashboard.Controllers
         /// </summary>
         TankerService Prod = new TankerService(null);
 
-        DataRequest _Dr = new DataRequest((IConfiguration)null);
+        DataRequest _Dr = new DataRequest(null);
 
         string EmployeeName;
         string UrlOneReport;
@@ -68,8 +68,7 @@ namespace BOSSDashboard.Controllers
             }
             else
             {
-                List<Menu> Datamenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(DataSessionMenu);
-                datamenu = Datamenu;
+                datamenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(DataSessionMenu);
             }
         }
 

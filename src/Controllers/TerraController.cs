@@ -85,8 +85,7 @@ namespace BOSSDashboard.Controllers
                 RedirectToAction("~/Auth/LoginWebBoss");
                 return;
             }
-            var dataMenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(stringMenu);
-            datamenu = dataMenu;
+            datamenu = System.Text.Json.JsonSerializer.Deserialize<List<Menu>>(stringMenu);
         }
         #endregion Constructor
 
@@ -127,8 +126,7 @@ namespace BOSSDashboard.Controllers
             {
                 using (HttpClient client = new HttpClient() { Timeout = TimeSpan.FromSeconds(60) })
                 {
-                    DateTime today;
-                    today = DateTime.Now;
+                    DateTime today = DateTime.Now;
                     // Site, updater and timestamp are always taken from the session and server,
                     // overwriting whatever the form posted, so a record can only be saved under
                     // the signed-in user's site.
@@ -189,8 +187,7 @@ namespace BOSSDashboard.Controllers
             {
                 using (HttpClient client = new HttpClient() { Timeout = TimeSpan.FromSeconds(60) })
                 {
-                    DateTime today;
-                    today = DateTime.Now;
+                    DateTime today = DateTime.Now;
                     // Posted site, updateby and lastupdate are replaced here, so the form cannot
                     // move a record to another site or forge the updater.
                     terra.site = Site;

@@ -57,9 +57,9 @@ namespace BOSSDashboard.Controllers
         /// These field initializers are replaced in the constructor with configured instances; only
         /// the constructor's instances are used by the actions.
         /// </summary>
-        OperasionalHelper _Opr = new OperasionalHelper((IConfiguration)null, (IHttpContextAccessor)null);
-        ComboHelper _combo = new ComboHelper((IConfiguration)null, (IHttpContextAccessor)null);
-        DataRequest _Dr = new DataRequest((IConfiguration)null);
+        OperasionalHelper _Opr = new OperasionalHelper(null, null);
+        ComboHelper _combo = new ComboHelper(null, null);
+        DataRequest _Dr = new DataRequest(null);
         String TokenUser;
         UserService Usr = new UserService(null);
         private readonly object datamenu;
@@ -80,15 +80,13 @@ namespace BOSSDashboard.Controllers
             gasStationCode = _session.GetString("gasStationCode");
             siteCode = _session.GetString("siteCode");
             Cookie = _session.GetString("cookies");
-            OperasionalHelper Opr = new OperasionalHelper(config, httpContextAccessor); _Opr = Opr;
-            ComboHelper combo = new ComboHelper(config,httpContextAccessor);
-            _combo = combo;
+            _Opr = new OperasionalHelper(config, httpContextAccessor);
+            _combo = new ComboHelper(config,httpContextAccessor);
             // Convert.ToInt32 yields 0 when TimeoutRequest is missing, and throws if the value is
             // not numeric.
             TimeoutRequest = Convert.ToInt32(_config.GetValue<string>("TimeoutRequest"));
-            DataRequest Dr = new DataRequest(_config); _Dr = Dr;
+            _Dr = new DataRequest(_config);
             TokenUser = _session.GetString("token");
-            ObjectCache cache = MemoryCache.Default;
             Usr = new UserService(config);
             var _menu = _session.GetString("AksesMenu");
             if (_menu == null)
@@ -100,8 +98,7 @@ namespace BOSSDashboard.Controllers
             }
             // AksesMenu must hold a JSON array of Menu objects; malformed JSON throws here and
             // fails construction of the controller.
-            List<BOSSDashboard.ServiceModel.Model.Menu> datajson = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(_menu);
-            datamenu = datajson;
+            datamenu = System.Text.Json.JsonSerializer.Deserialize<List<BOSSDashboard.ServiceModel.Model.Menu>>(_menu);
 
         }
         [HttpGet]
@@ -151,7 +148,6 @@ namespace BOSSDashboard.Controllers
         [HttpGet]
         public async Task<IActionResult> Ubah(string email)
         {
-            var _Rep = new Users();
             var mod = new UsersUpdate();
             var md = await Usr.GetUsers(email, siteCode, TokenUser);
             // Only email, site, name and id are copied into the update model; other fields of the
@@ -160,7 +156,6 @@ namespace BOSSDashboard.Controllers
             mod.site = md.site;
             mod.name = md.name;
             mod.id = md.id;
-            _Rep.site = siteCode;
             ViewBag.EmployeeName = employeeName;
             ViewData["Menu"] = datamenu;
 
