@@ -130,7 +130,7 @@ namespace BOSSDashboard.Controllers
 
             if (shiftWorkDays != null)
             {
-                _rep.Shift = int.Parse(shift.ToString());
+                _rep.Shift = shift;
             }
             else
             {
@@ -200,10 +200,10 @@ namespace BOSSDashboard.Controllers
             ViewData["TotalVolIsiBensin"] = TotalVolIsiBensin;
 
 
-            ViewBag.EmployeeName = (EmployeeName);
-            ViewBag.gasStationCode = (gasStationCode);
-            ViewBag.siteCode = (siteCode);
-            ViewBag.StatusTera = (terra.status);
+            ViewBag.EmployeeName = EmployeeName;
+            ViewBag.gasStationCode = gasStationCode;
+            ViewBag.siteCode = siteCode;
+            ViewBag.StatusTera = terra.status;
 
             ViewData["Status"] = "Get";
             ViewData["Title"] = "Dashboard";
@@ -250,7 +250,7 @@ namespace BOSSDashboard.Controllers
             }
             if (shiftWorkDays != null)
             {
-                _rep.Shift = int.Parse(shift.ToString());
+                _rep.Shift = shift;
             }
             else
             {
@@ -339,9 +339,9 @@ namespace BOSSDashboard.Controllers
             ViewData["TotalVolIsiBensin"] = TotalVolIsiBensin;
 
 
-            ViewBag.EmployeeName = (EmployeeName);
-            ViewBag.gasStationCode = (gasStationCode);
-            ViewBag.siteCode = (siteCode);
+            ViewBag.EmployeeName = EmployeeName;
+            ViewBag.gasStationCode = gasStationCode;
+            ViewBag.siteCode = siteCode;
             return View();
         }
         public IActionResult Privacy()
@@ -389,7 +389,7 @@ namespace BOSSDashboard.Controllers
             }
             if (shiftWorkDays != null)
             {
-                _rep.Shift = int.Parse(shift.ToString());
+                _rep.Shift = shift;
             }
             else
             {
@@ -414,11 +414,11 @@ namespace BOSSDashboard.Controllers
                     // FirstOrDefault gives 0 and the limit query runs with shift 0.
                     shift = shiftWorkDays.Where(x => x.shiftid == 3)
                     .Select(x => x.shiftid).FirstOrDefault();
-                    _rep.Shift = int.Parse(shift.ToString());
+                    _rep.Shift = shift;
                 }
                 else
                 {
-                    _rep.Shift = int.Parse(shift.ToString()) - 1;
+                    _rep.Shift = shift - 1;
                 }
    
             }
@@ -449,9 +449,9 @@ namespace BOSSDashboard.Controllers
             ViewData["OprTransaksi"] = getLimitasidata;
             ViewData["Menu"] = datamenu;
 
-            ViewBag.EmployeeName = (EmployeeName);
-            ViewBag.gasStationCode = (gasStationCode);
-            ViewBag.siteCode = (siteCode);
+            ViewBag.EmployeeName = EmployeeName;
+            ViewBag.gasStationCode = gasStationCode;
+            ViewBag.siteCode = siteCode;
             return View();
         }
 
@@ -486,7 +486,7 @@ namespace BOSSDashboard.Controllers
 
             if (shiftWorkDays != null)
             {
-                _rep.Shift = int.Parse(shift.ToString());
+                _rep.Shift = shift;
             }
             else
             {
@@ -555,7 +555,7 @@ namespace BOSSDashboard.Controllers
 
                 if (shiftWorkDays != null)
                 {
-                    _rep.Shift = int.Parse(shift.ToString());
+                    _rep.Shift = shift;
                 }
                 else
                 {
@@ -622,10 +622,10 @@ namespace BOSSDashboard.Controllers
                 ViewData["TotalVolIsiBensin"] = TotalVolIsiBensin;
 
 
-                ViewBag.EmployeeName = (EmployeeName);
-                ViewBag.gasStationCode = (gasStationCode);
-                ViewBag.siteCode = (siteCode);
-                ViewBag.StatusTera = (terra.status);
+                ViewBag.EmployeeName = EmployeeName;
+                ViewBag.gasStationCode = gasStationCode;
+                ViewBag.siteCode = siteCode;
+                ViewBag.StatusTera = terra.status;
                 ViewData["shiftworkday"] = _combo.ShiftToComboData();
                 ViewData["Status"] = "Get";
                 return View(_rep);
@@ -699,9 +699,9 @@ namespace BOSSDashboard.Controllers
             ViewData["Menu"] = datamenu;
             ViewData["Status"] = "Post";
 
-            ViewBag.EmployeeName = (EmployeeName);
-            ViewBag.gasStationCode = (gasStationCode);
-            ViewBag.siteCode =  (siteCode);
+            ViewBag.EmployeeName = EmployeeName;
+            ViewBag.gasStationCode = gasStationCode;
+            ViewBag.siteCode =  siteCode;
             ViewData["shiftworkday"] = _combo.ShiftToComboData();
             return View(_rep);
         }
@@ -751,7 +751,7 @@ namespace BOSSDashboard.Controllers
 
             if (shiftWorkDays != null)
             {
-                _rep.Shift = int.Parse(shift.ToString());
+                _rep.Shift = shift;
             }
             else
             {
@@ -783,9 +783,9 @@ namespace BOSSDashboard.Controllers
             ViewData["Menu"] = datamenu;
             ViewData["Status"] = "Post";
 
-            ViewBag.EmployeeName = (EmployeeName);
-            ViewBag.gasStationCode = (gasStationCode);
-            ViewBag.siteCode = (siteCode);
+            ViewBag.EmployeeName = EmployeeName;
+            ViewBag.gasStationCode = gasStationCode;
+            ViewBag.siteCode = siteCode;
             ViewData["shiftworkday"] = _combo.ShiftToComboData();
             return View(_rep);
         }
