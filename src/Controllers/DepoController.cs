@@ -29,7 +29,7 @@ namespace BOSSDashboard.Controllers
         /// These field initializers are replaced in the constructor with instances built from the
         /// injected configuration.
         /// </summary>
-        DepoService Prod = new DepoService(null);
+        DepoService Depo = new DepoService(null);
         DataRequest _Dr = new DataRequest(null);
         private string EmployeeName;
         public DepoController(IConfiguration config, ILogger<DepoController> logger,IHttpContextAccessor httpContextAccessor, IToastNotification toastNotification)
@@ -46,7 +46,7 @@ namespace BOSSDashboard.Controllers
             gasStationAddress = _session.GetString("gasStationAddress");
             TokenUser = _session.GetString("token");
             _Dr = new DataRequest(_config);
-            Prod = new DepoService(_config);
+            Depo = new DepoService(_config);
             // Convert.ToInt32 returns 0 for a null "utc" entry but throws on a non-numeric string.
             utc = Convert.ToInt32(_session.GetString("utc"));
 
@@ -76,7 +76,7 @@ namespace BOSSDashboard.Controllers
         {
             // Records are listed for the site code taken from the session, so a session without
             // "siteCode" passes null to the service.
-            var list = await this.Prod.get(this.siteCode,this.TokenUser);
+            var list = await this.Depo.get(this.siteCode,this.TokenUser);
             ViewData["DepoModel"] = list;
             ViewBag.EmployeeName = EmployeeName;
             ViewData["Menu"] = datamenu;
@@ -94,14 +94,14 @@ namespace BOSSDashboard.Controllers
         }
         public async Task<IActionResult> UpdateDepoAsync(int id)
         {
-            var itemdepo = await this.Prod.getbyid(id,this.TokenUser);
+            var itemdepo = await this.Depo.getbyid(id,this.TokenUser);
             ViewBag.EmployeeName = EmployeeName;
             ViewData["Menu"] = datamenu;
             return View(itemdepo);
         }
         public async Task<IActionResult> DeleteDepoAsync(int id)
         {
-            var itemdepo = await this.Prod.getbyid(id,this.TokenUser);
+            var itemdepo = await this.Depo.getbyid(id,this.TokenUser);
             ViewBag.EmployeeName = EmployeeName;
             ViewData["Menu"] = datamenu;
             return View(itemdepo);
@@ -109,7 +109,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> InsertDepo(DepoModel model)
         {
-            var x = await this.Prod.InsertDepo(model,this.TokenUser);
+            var x = await this.Depo.InsertDepo(model,this.TokenUser);
             // Only a return value of exactly 1 counts as success; any other count, including 0 or
             // more than 1, shows the failure notice.
             if (x == 1)
@@ -135,7 +135,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> UpdateDepo(DepoModel model)
         {
-            var x = await this.Prod.UpdateDepo(model, this.TokenUser);
+            var x = await this.Depo.UpdateDepo(model, this.TokenUser);
             if (x == 1)
             {
 				_toastNotification.AddSuccessToastMessage("Sukses Update Data", new NToastNotify.NotyOptions
@@ -156,7 +156,7 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> DeleteDepo(DepoModel model)
         {
-            var x = await this.Prod.DeleteDepo(model, this.TokenUser);
+            var x = await this.Depo.DeleteDepo(model, this.TokenUser);
             if (x == 1)
             {
 				_toastNotification.AddSuccessToastMessage("Sukses Hapus Data", new NToastNotify.NotyOptions

@@ -27,7 +27,7 @@ namespace BOSSDashboard.Controllers
         ComboHelper _combo = new(null, null);
         OperasionalHelper _Opr = new(null, null);
         AuthHelper _Auth = new(null, null);
-        DongleService _Dr = new(null);
+        DongleService _Dongle = new(null);
         public DongleController(IConfiguration config, IHttpContextAccessor httpContextAccessor, IToastNotification toastNotification)
         {
             _httpContextAccessor = httpContextAccessor;
@@ -45,7 +45,7 @@ namespace BOSSDashboard.Controllers
             _Opr = new OperasionalHelper(config, httpContextAccessor);
             _Auth = new AuthHelper(config, httpContextAccessor);
             _toastNotification = toastNotification;
-            _Dr = new DongleService(_config);
+            _Dongle = new DongleService(_config);
 
             var menu = _session.GetString("AksesMenu");
             if (menu is null)
@@ -64,7 +64,7 @@ namespace BOSSDashboard.Controllers
             ViewData["MenuDto"] = datamenu;
             ViewBag.EmployeeName = employeeName;
             ViewData["Menu"] = datamenu;
-            var data = await _Dr.GetBySite(Site, TokenUser);
+            var data = await _Dongle.GetBySite(Site, TokenUser);
             var list = data.ToList();
 
             ViewData["DataDongle"] = list;
@@ -84,7 +84,7 @@ namespace BOSSDashboard.Controllers
         {
             try
             {
-                var result = await _Dr.Add(post, TokenUser);
+                var result = await _Dongle.Add(post, TokenUser);
                 if (result == 1)
                 {
                     _toastNotification.AddSuccessToastMessage("Sukses Simpan Data", new NToastNotify.NotyOptions { Timeout = 1 });
@@ -103,7 +103,7 @@ namespace BOSSDashboard.Controllers
             ViewData["MenuDto"] = datamenu;
             ViewBag.EmployeeName = employeeName;
             ViewData["Menu"] = datamenu;
-            var data = await _Dr.GetById(id, TokenUser);
+            var data = await _Dongle.GetById(id, TokenUser);
             var data2 = new DongleModelPut
             {
                 Id = data.Id,
@@ -121,7 +121,7 @@ namespace BOSSDashboard.Controllers
         {
             try
             {
-                var result = await _Dr.Update(post, TokenUser);
+                var result = await _Dongle.Update(post, TokenUser);
                 if (result == 1)
                 {
                     _toastNotification.AddSuccessToastMessage("Sukses Update Data", new NToastNotify.NotyOptions { Timeout = 1 });
@@ -140,7 +140,7 @@ namespace BOSSDashboard.Controllers
             ViewData["MenuDto"] = datamenu;
             ViewBag.EmployeeName = employeeName;
             ViewData["Menu"] = datamenu;
-            var data = await _Dr.GetById(id, TokenUser);
+            var data = await _Dongle.GetById(id, TokenUser);
             var data2 = new DongleModelPut
             {
                 Id = data.Id,
@@ -158,7 +158,7 @@ namespace BOSSDashboard.Controllers
         {
             try
             {
-                var result = await _Dr.Delete(post.Id, TokenUser);
+                var result = await _Dongle.Delete(post.Id, TokenUser);
                 if (result == 1)
                 {
                     _toastNotification.AddSuccessToastMessage("Sukses Delete Data", new NToastNotify.NotyOptions { Timeout = 1 });

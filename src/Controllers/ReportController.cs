@@ -241,8 +241,8 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> ReportSettlement(ReportFilter filterreport)
         {
             var Period = Convert.ToDateTime(filterreport.BizDate).ToString("dd-MM-yyyy");
-            byte[] EndShift = await Rep.GenerateReportSettlement(filterreport, EmployeeName, RoleEmployee);
-            return File(EndShift, "application/pdf", "LAPORANSETTLEMENT_" + filterreport.Site + "_" + Period + "_" + filterreport.Shift.ToString() + ".pdf");
+            byte[] Laporan = await Rep.GenerateReportSettlement(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANSETTLEMENT_" + filterreport.Site + "_" + Period + "_" + filterreport.Shift.ToString() + ".pdf");
         }
 
         [HttpGet]
@@ -265,8 +265,8 @@ namespace BOSSDashboard.Controllers
 
             var Period = Convert.ToDateTime(filterreport.BizDate).ToString("dd-MM-yyyy");
             filterreport.endofday = true;
-            byte[] EndShift = await Rep.GenerateReportEndOfDay(filterreport, EmployeeName, RoleEmployee);
-            return File(EndShift, "application/pdf", "LAPORANHARIAN_" + filterreport.Site  + "_" + Period + "_" + filterreport.Shift.ToString() + ".pdf");
+            byte[] Laporan = await Rep.GenerateReportEndOfDay(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANHARIAN_" + filterreport.Site  + "_" + Period + "_" + filterreport.Shift.ToString() + ".pdf");
         }
 
         [HttpGet]
@@ -285,8 +285,8 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> ReportSales(ReportSales sales)
         {
             var Period = Convert.ToDateTime(sales.Periode + "-01").ToString("dd-MM-yyyy");
-            byte[] EndShift = await Rep.GenerateReportSales(sales, EmployeeName, RoleEmployee);
-            return File(EndShift, "application/pdf", "LAPORANBULANAN_" + sales.Site  + "_" + Period + "_" + sales.Periode + ".pdf");
+            byte[] Laporan = await Rep.GenerateReportSales(sales, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANBULANAN_" + sales.Site  + "_" + Period + "_" + sales.Periode + ".pdf");
         }
 
         [HttpGet]
@@ -307,8 +307,8 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> ReportTotalizator(ReportFilter filterreport)
         {
             var Period = Convert.ToDateTime(filterreport.BizDate).ToString("dd-MM-yyyy");
-            byte[] EndShift = await Rep.GenerateReportTotalisator(filterreport, EmployeeName, RoleEmployee);
-            return File(EndShift, "application/pdf", "LAPORANTOTALISATOR_" + filterreport.Site  + "_" + Period + "_" + filterreport.Shift.ToString() + ".pdf");
+            byte[] Laporan = await Rep.GenerateReportTotalisator(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANTOTALISATOR_" + filterreport.Site  + "_" + Period + "_" + filterreport.Shift.ToString() + ".pdf");
         }
 
         [HttpGet]
@@ -341,24 +341,24 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> ReportTotalizatorEndOfDay(ReportTotalizatorEndOfDay filterreport)
         {
             var Period = Convert.ToDateTime(filterreport.BizDate).ToString("dd-MM-yyyy");
-            byte[] EndShift = await Rep.GenerateReportTotalisatorEndOfDay(filterreport, EmployeeName, RoleEmployee);
-            return File(EndShift, "application/pdf", "LAPORANTOTALISATORENDOFDAY_" + filterreport.Site  + "_" + Period+".pdf");
+            byte[] Laporan = await Rep.GenerateReportTotalisatorEndOfDay(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANTOTALISATORENDOFDAY_" + filterreport.Site  + "_" + Period+".pdf");
         }
 
         [HttpPost]
         public async Task<IActionResult> ReportTotalizatorPeriod(ReportTotalizatorPeriod filterreport)
         {
             var Period = Convert.ToDateTime(filterreport.StartDate).ToString("dd-MM-yyyy");
-            byte[] EndShift = await Rep.GenerateReportTotalisatorPeriod(filterreport, EmployeeName, RoleEmployee);
-            return File(EndShift, "application/pdf", "LAPORANTOTALISATORPERIOD_" + filterreport.Site  + "_" + Period + ".pdf");
+            byte[] Laporan = await Rep.GenerateReportTotalisatorPeriod(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANTOTALISATORPERIOD_" + filterreport.Site  + "_" + Period + ".pdf");
         }
 
         [HttpGet]
         public async Task<IActionResult> Receipt(string transactionnumber, string tanggal)
         {
 
-            byte[] byteGratis = await Rep.GenerateReceipt(transactionnumber, tanggal, siteCode);
-            return File(byteGratis, "application/pdf", "Struk" + transactionnumber + ".pdf");
+            byte[] Struk = await Rep.GenerateReceipt(transactionnumber, tanggal, siteCode);
+            return File(Struk, "application/pdf", "Struk" + transactionnumber + ".pdf");
 
 
         }
@@ -367,8 +367,8 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> ReceiptPPOB(string number, int shift)
         {
 
-            byte[] byteGratis = await Rep.GenerateReceiptPPOB(number, shift,siteCode);
-            return File(byteGratis, "application/pdf", "NONSPBU" +number.ToUpper()+".pdf");
+            byte[] Struk = await Rep.GenerateReceiptPPOB(number, shift,siteCode);
+            return File(Struk, "application/pdf", "NONSPBU" +number.ToUpper()+".pdf");
         }
 
 
@@ -377,8 +377,8 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> refund(string transactionnumber)
         {
 
-            byte[] byteGratis = await Rep.GenerateRefund(transactionnumber, siteCode);
-            return File(byteGratis, "application/pdf", "REFUND" + transactionnumber.ToUpper() + ".pdf");
+            byte[] Struk = await Rep.GenerateRefund(transactionnumber, siteCode);
+            return File(Struk, "application/pdf", "REFUND" + transactionnumber.ToUpper() + ".pdf");
         }
 
 
@@ -468,8 +468,8 @@ namespace BOSSDashboard.Controllers
         {
 
             var Period = Convert.ToDateTime(filterreport.StartDate).ToString("dd-MM-yyyy");
-            byte[] EndShift = await Rep.GenerateReportTotalisatorJam(filterreport, EmployeeName, RoleEmployee);
-            return File(EndShift, "application/pdf", "LAPORANTOTALISATORPERJAM_"  + filterreport.Site  + "_" + Period + ".pdf");
+            byte[] Laporan = await Rep.GenerateReportTotalisatorJam(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANTOTALISATORPERJAM_"  + filterreport.Site  + "_" + Period + ".pdf");
         }
 
         #endregion LAPORAN_KINERJA
@@ -610,8 +610,8 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> Produktivitas(ReportFilter filterreport)
         {
             var Period = Convert.ToDateTime(filterreport.BizDate).ToString("dd-MM-yyyy");
-            byte[] Kurset = await Rep.GenerateReportProduktivitas(filterreport, EmployeeName, RoleEmployee);
-            return File(Kurset, "application/pdf", "LAPORANPRODUKTIVITAS_" + filterreport.Site  + "_" + Period + ".pdf");
+            byte[] Laporan = await Rep.GenerateReportProduktivitas(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANPRODUKTIVITAS_" + filterreport.Site  + "_" + Period + ".pdf");
         }
 
         [HttpGet]
@@ -631,8 +631,8 @@ namespace BOSSDashboard.Controllers
         [HttpPost]
         public async Task<IActionResult> ProduktivitasPeriod(Reportproductivity filterreport)
         {
-            byte[] Kurset = await Rep.reportproduktivitasperiod(filterreport, EmployeeName, RoleEmployee);
-            return File(Kurset, "application/pdf", "LAPORANPRODUKTIVITAS_" + filterreport.Site  + "_" + filterreport.StartDate + "_" + filterreport.EndDate + ".pdf");
+            byte[] Laporan = await Rep.reportproduktivitasperiod(filterreport, EmployeeName, RoleEmployee);
+            return File(Laporan, "application/pdf", "LAPORANPRODUKTIVITAS_" + filterreport.Site  + "_" + filterreport.StartDate + "_" + filterreport.EndDate + ".pdf");
         }
         #endregion
 
@@ -641,8 +641,8 @@ namespace BOSSDashboard.Controllers
         [HttpGet]
         public async Task<IActionResult> strukdeposit(string id)
         {
-            byte[] byteGratis = await Rep.GenerateDepositStruk(id, siteCode);
-            return File(byteGratis, "application/pdf", "DEPOSIT" + id.ToString()+".pdf");
+            byte[] Struk = await Rep.GenerateDepositStruk(id, siteCode);
+            return File(Struk, "application/pdf", "DEPOSIT" + id.ToString()+".pdf");
 
 
         }

@@ -25,7 +25,7 @@ namespace BOSSDashboard.Controllers
         /// These initial instances are replaced in the constructor once the injected configuration
         /// is available.
         /// </summary>
-        TankerService Prod = new TankerService(null);
+        TankerService Tanker = new TankerService(null);
 
         DataRequest _Dr = new DataRequest(null);
 
@@ -52,7 +52,7 @@ namespace BOSSDashboard.Controllers
             gasStationAddress = _session.GetString("gasStationAddress");
             TokenUser = _session.GetString("token");
             _Dr = new DataRequest(_config);
-            Prod = new TankerService(_config);
+            Tanker = new TankerService(_config);
             // Convert.ToInt32 returns 0 when the session value is missing (null), but throws
             // FormatException on a non-numeric string.
             utc = Convert.ToInt32(_session.GetString("utc"));
@@ -76,7 +76,7 @@ namespace BOSSDashboard.Controllers
         {
             // Only tankers of the session's site are listed; with no site in session, siteCode is
             // null.
-            List<TankerModel> TankerModel = await Prod.get(siteCode,TokenUser);
+            List<TankerModel> TankerModel = await Tanker.get(siteCode,TokenUser);
             ViewData["TankerModel"] = TankerModel;
             ViewBag.EmployeeName = EmployeeName;
 
@@ -98,7 +98,7 @@ namespace BOSSDashboard.Controllers
         {
             // The id comes from the route or query, and the record is fetched with the user's
             // token; the same lookup feeds the delete confirmation view.
-            TankerModel TankerModel = await Prod.getbyid(id, TokenUser);
+            TankerModel TankerModel = await Tanker.getbyid(id, TokenUser);
             ViewBag.EmployeeName = EmployeeName;
 
             ViewData["Menu"] = datamenu;
@@ -107,7 +107,7 @@ namespace BOSSDashboard.Controllers
 
         public async Task<IActionResult> DeleteTankerAsync(int id)
         {
-            TankerModel TankerModel = await Prod.getbyid(id, TokenUser);
+            TankerModel TankerModel = await Tanker.getbyid(id, TokenUser);
             ViewBag.EmployeeName = EmployeeName;
 
             ViewData["Menu"] = datamenu;
@@ -120,7 +120,7 @@ namespace BOSSDashboard.Controllers
 
             // The service result counts as success only when it equals exactly 1; any other value,
             // including 0, shows the failure notice. Both paths return to the list.
-            int myData = await Prod.InsertTanker(model, TokenUser);
+            int myData = await Tanker.InsertTanker(model, TokenUser);
             if (myData == 1)
             {
                 // Toasts survive the redirect only through the NToastNotify message store, so the
@@ -140,7 +140,7 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> UpdateTanker(TankerModel model)
         {
 
-            int myData = await Prod.UpdateTanker(model, TokenUser);
+            int myData = await Tanker.UpdateTanker(model, TokenUser);
             if (myData == 1)
             {
                 _toastNotification.AddSuccessToastMessage("Sukses Update Data", new NotyOptions { Timeout = 2 });
@@ -157,7 +157,7 @@ namespace BOSSDashboard.Controllers
         public async Task<IActionResult> DeleteTanker(TankerModel model)
         {
 
-            int myData = await Prod.DeleteTanker(model, TokenUser);
+            int myData = await Tanker.DeleteTanker(model, TokenUser);
             if (myData == 1)
             {
                 _toastNotification.AddSuccessToastMessage("Sukses Hapus Data", new NotyOptions { Timeout = 2 });

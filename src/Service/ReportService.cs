@@ -28,7 +28,7 @@ namespace BOSSDashboard.Service
         private readonly IConfiguration _config;
         private readonly DataRequest _Dr;
         private readonly TransactionService Trans;
-        private readonly DepositService Depo;
+        private readonly DepositService Dep;
         private readonly SiteService Sites;
 
         public ReportService(IConfiguration config)
@@ -36,7 +36,7 @@ namespace BOSSDashboard.Service
             _config = config;
             _Dr = new DataRequest(config);
             Trans = new TransactionService(config);
-            Depo = new DepositService(config);
+            Dep = new DepositService(config);
             Sites = new SiteService(config);
         }
 
@@ -53,7 +53,7 @@ namespace BOSSDashboard.Service
         public async Task<byte[]> GenerateReportEndShift(ReportFilter filter, string name, string role)
         {
             var (rows, koreksi) = await Sales(filter);
-            var deposits = await Depo.GetSetoran(filter);
+            var deposits = await Dep.GetSetoran(filter);
             string Operator(string number) => number + " " + rows.FirstOrDefault(r => r.operatornumber == number)?.operatorname;
             return await Pdf(filter.Site, "Laporan Akhir Shift", Shift(filter), name, role, PaperKind.A4,
                 Table("Penjualan per Operator dan Produk", new[] { "Operator", "Nama", "Produk", "Transaksi", "Volume (L)", "Penjualan (Rp)" },
@@ -74,7 +74,7 @@ namespace BOSSDashboard.Service
         public async Task<byte[]> GenerateReportEndOfDay(ReportFilter filter, string name, string role)
         {
             var (rows, _) = await Sales(filter);
-            var deposits = await Depo.GetSetoran(filter);
+            var deposits = await Dep.GetSetoran(filter);
             return await Pdf(filter.Site, "Laporan Harian", Shift(filter), name, role, PaperKind.A4,
                 Table("Penjualan per Shift", SummaryHead("Shift"), Summary(rows, deposits, r => "Shift " + r.shiftworkday, d => "Shift " + d.shiftworkday)),
                 Table("Penjualan per Produk", new[] { "Produk", "Transaksi", "Volume (L)", "Penjualan (Rp)" },
@@ -141,7 +141,7 @@ namespace BOSSDashboard.Service
         public async Task<byte[]> GenerateReportMultiPos(ReportFilter filter, string name, string role)
         {
             var rows = await Trans.GetTransaksiPPOB(filter, null);
-            var koreksi = await Depo.GetKoreksiMultipos(filter, null);
+            var koreksi = await Dep.GetKoreksiMultipos(filter, null);
             rows.ForEach(r => r.payment_type = koreksi.LastOrDefault(k => k.number == r.number)?.targetpayment ?? r.payment_type);
             return await Pdf(filter.Site, "Laporan PPOB", Shift(filter), name, role, PaperKind.A4,
                 Table("Transaksi PPOB", new[] { "Nomor", "Tanggal", "Operator", "Produk", "Pelanggan", "Pembayaran", "Jumlah (Rp)" },
@@ -176,7 +176,7 @@ namespace BOSSDashboard.Service
 
         public async Task<byte[]> GenerateDepositStruk(string id, string site)
         {
-            var row = await Depo.GetSetoran(id, site);
+            var row = await Dep.GetSetoran(id, site);
             return await Pdf(site, "Struk Setoran", null, null, null, PaperKind.A5, row?.transactionnumber == null ? Missing : Pairs("Nomor Setoran", row.transactionnumber, "Waktu", row.date.ToString("dd-MM-yyyy HH:mm"),
                 "Tanggal Bisnis", row.bizdate.ToString("dd-MM-yyyy"), "Shift", row.shiftworkday, "Operator", row.operatornumber, "Kasir", row.cashiername, "Jenis", row.type,
                 "Jumlah (Rp)", row.amount, "Setoran Terakhir", row.islastdeposit == 1 ? "Ya" : "Tidak"));
@@ -188,7 +188,7 @@ namespace BOSSDashboard.Service
         /// </summary>
         public async Task<List<lessdepositdebt>> GetKurangSetor(string site, string start, string end, int shift)
         {
-            var days = await EachDay(Convert.ToDateTime(start), Convert.ToDateTime(end), day => Depo.GetKurangSetor(new FilterDeposit { Site = site, BizDate = day, Shift = shift }));
+            var days = await EachDay(Convert.ToDateTime(start), Convert.ToDateTime(end), day => Dep.GetKurangSetor(new FilterDeposit { Site = site, BizDate = day, Shift = shift }));
             var rows = days.SelectMany(d => d.Rows).ToList();
             rows.ForEach(r => r.difference = r.deposit - r.amount);
             return rows;
@@ -200,7 +200,7 @@ namespace BOSSDashboard.Service
         private async Task<(List<Transactions>, List<koreksi>)> Sales(ReportFilter filter)
         {
             var rows = await Trans.GetTransaksi(filter);
-            var koreksi = await Depo.GetKoreksi(filter);
+            var koreksi = await Dep.GetKoreksi(filter);
             rows.ForEach(r => r.paymenttype = koreksi.LastOrDefault(k => k.notransactions == r.transactionnumber)?.targetpayment ?? r.paymenttype);
             return (rows, koreksi);
         }
